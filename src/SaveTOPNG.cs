@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Pressing Tab, or setting screenshot from outside, saves the current screen as a PNG under the
+/// data path.
+/// </summary>
+public class SaveTOPNG : MonoBehaviour
+{
+	public RenderTexture texture;
+	public bool screenshot;
+	public string Name;
+	public bool RandomID;
+
+	private void Start ()
+	{
+	}
+
+	private void Update ()
+	{
+		if (Input.GetKeyDown (KeyCode.Tab)) {
+			this.screenshot = true;
+		}
+		if (this.screenshot) {
+			Texture2D texture2D = new Texture2D (Screen.width, Screen.height);
+			// ReadPixels reads from the active render target, and the copy has the full screen
+			// size.
+			texture2D.ReadPixels (new Rect (0f, 0f, (float)Screen.width, (float)Screen.height), 0, 0);
+			texture2D.Apply ();
+			byte[] bytes = texture2D.EncodeToPNG ();
+			UnityEngine.Object.Destroy (texture2D);
+			if (!Directory.Exists (Application.dataPath + "/Rendered/")) {
+				Directory.CreateDirectory (Application.dataPath + "/Rendered/");
+			}
+			if (this.RandomID) {
+				// The random suffix is added to Name itself, so repeated shots grow the name, for
+				// example "shot" then "shot12" then "shot1240".
+				this.Name += UnityEngine.Random.Range (0, 255);
+			}
+			File.WriteAllBytes (Application.dataPath + "/Rendered/" + this.Name + ".png", bytes);
+			Debug.Log (string.Empty + Application.dataPath + "/Rendered/" + this.Name + ".png");
+			this.screenshot = false;
+		}
+	}
+}

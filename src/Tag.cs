@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Tag : MonoBehaviour
+{
+    public string myTag;
+    public bool InCraft;
+}
