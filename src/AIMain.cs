@@ -460,7 +460,7 @@ public class AIMain : MonoBehaviour {
 	void SetRagdoll(int _ragdol)
 	{
 		RagdollState rags = (RagdollState)_ragdol;
-		if(rags == RagdollState.Active)
+		if(rags == RagdollState.Animated)
 		{
 			var comps = Model.GetComponentsInChildren<Rigidbody>() as Rigidbody[]; 
 			foreach(Rigidbody rg in comps)

@@ -237,7 +237,7 @@ public class AdvFootstepSystem : MonoBehaviour {
                                 pointOfMix[x] = alphas[0, 0, x];
                             }
 
-                            if(choiceType == ChoiceType.Strongest){
+                            if(choiceType == ChoiceType.Predominant){
                                 // get max index
                                 float max = 0;
                                 int maxIndex = 0;

@@ -61,6 +61,7 @@ public class NetworkManager : MonoBehaviour
 
     private void Awake()
     {
+        Virtual.NetworkManager = this;
         PlayerPrefs.SetInt("Version", MultiplayerVersion);
         ClearError();
         AutoRefresh();
@@ -462,7 +463,7 @@ public class NetworkManager : MonoBehaviour
     #region Multiplayer Textfields
 
     public void Username(string sUser)
-    { advancedSettings.username = sUser; }
+    { advancedSettings.username = sUser; PlayerPrefs.SetString("Name", sUser); }
 
     public void Password(string sPass)
     { advancedSettings.password = sPass; }

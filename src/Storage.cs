@@ -62,7 +62,7 @@ public class Storage : MonoBehaviour
 					View.RPC("DoThe", RPCMode.AllBuffered, 1);
 				}
 			}
-			else if (WoodIn > 0 && inv.CountItem("Wood") < 2 && mobile.Get == GetorNo.Get)
+			else if (WoodIn > 0 && inv.CountItem("Wood") < 2 && mobile.Get == GetorNo.Take)
 			{
 				if (!Virtual.InNetwork())
 				{

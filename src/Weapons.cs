@@ -80,9 +80,9 @@ public class Weapons : MonoBehaviour {
             }
             // When a two-handed item is involved, both hands' objects are cleared; otherwise only
             // the hand of matching type is replaced.
-            if ((Hand2 == HandType.Two && Hand1 != Hand2) || Hand1 == HandType.Two || weapons[id].Hands == HandType.Two)
+            if ((Hand2 == HandType.TwoHand && Hand1 != Hand2) || Hand1 == HandType.TwoHand || weapons[id].Hands == HandType.TwoHand)
             {
-                if (Hand1 == HandType.Two && Hand2 == Hand1)
+                if (Hand1 == HandType.TwoHand && Hand2 == Hand1)
                 {
                     foreach (WeaponObject weapon in weapons)
                     {
@@ -91,7 +91,7 @@ public class Weapons : MonoBehaviour {
                             weapon.AllHere.SetActive(false);
                         }
                     }
-                    if (weapons[id].Hands == HandType.Two)
+                    if (weapons[id].Hands == HandType.TwoHand)
                     {
                         OneWeapon = weapons[id].Name;
                         TwoWeapon = weapons[id].Name;

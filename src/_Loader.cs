@@ -7,7 +7,7 @@ public class _Loader:MonoBehaviour
 {	
 	void Start()
 	{
-        if(GameManager.Instance!=null)
+        if(Virtual.NetworkManager!=null)
             Application.LoadLevel (1);
 	}	
 }
