@@ -61,7 +61,7 @@ namespace UnityEngine
 
 		internal static void AwakeTree(GameObject root)
 		{
-			if (Suspend > 0) return;
+			if (Suspend > 0 || root.asset) return;
 			foreach (GameObject g in root.Tree(false).ToList())
 				foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList())
 					if (!b.awoken && !b.destroyed && g.activeInHierarchy)
@@ -262,8 +262,13 @@ namespace UnityEngine
 		public static void Release(KeyCode key) => Input.Release(key);
 		/// <summary>Presses a key for one frame.</summary>
 		public static void Tap(KeyCode key) { Input.Press(key); Frame(); Input.Release(key); }
-		public static void MoveMouse(float dx, float dy) { Input.mouseDelta = new Vector2(dx, dy); }
-		public static void SetMousePosition(float x, float y) => Input.mousePosition = new Vector3(x, y, 0);
+		/// <summary>Moves the mouse: the Mouse X and Y axes for the next frame, and the pointer on the screen.</summary>
+		public static void MoveMouse(float dx, float dy)
+		{
+			Input.mouseDelta = new Vector2(dx, dy);
+			Vector3 p = Input.mousePosition;
+			Input.mousePosition = new Vector3(Mathf.Clamp(p.x + dx, 0, Screen.width), Mathf.Clamp(p.y + dy, 0, Screen.height), 0);
+		}
 		/// <summary>Where the host dragged GUI sliders to; HorizontalSlider returns it once.</summary>
 		public static float? SliderValue { get => GUI.dragged; set => GUI.dragged = value; }
 

@@ -15,12 +15,12 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		internal static Vector2 mouseDelta;
-		public static Vector3 mousePosition { get; internal set; }
+		public static Vector3 mousePosition { get; internal set; } = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
 
 		internal static void Press(KeyCode k) { if (held.Add(k)) down.Add(k); }
 		internal static void Release(KeyCode k) { if (held.Remove(k)) up.Add(k); }
 		internal static void EndFrame() { down.Clear(); up.Clear(); mouseDelta = new Vector2(0, 0); }
-		internal static void Reset() { held.Clear(); EndFrame(); mousePosition = Vector3.zero; }
+		internal static void Reset() { held.Clear(); EndFrame(); mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0); }
 
 		public static bool GetKey(KeyCode k) => held.Contains(k);
 		public static bool GetKeyDown(KeyCode k) => down.Contains(k);

@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The shared fixture: a fresh start of the program for each test, from scene 0 as the start
+/// program does, with helpers to reach the menu and a new game.
+/// </summary>
+public abstract class Play : IDisposable
+{
+	protected readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+	protected Play()
+	{
+		Scenes.Register();
+		Scenes.Reset();
+		Application.dataPath = Path.Combine(Folder, "Data");
+		Application.persistentDataPath = Path.Combine(Folder, "Persistent");
+		Engine.LoadScene(0);
+	}
+
+	public void Dispose()
+	{
+		Scenes.Reset();
+		if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+	}
+
+	protected static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
+	protected static NetworkManager Manager => Virtual.NetworkManager;
+	protected static MenuMain Menu => Manager.MenuMain;
+	protected static bool Until(Func<bool> condition, float seconds = 30) => Engine.RunUntil(condition, seconds);
+	protected static string[] Errors => Engine.Log.Where(l => l.StartsWith("Error")).ToArray();
+
+	protected static void ToMenu(string language = "English")
+	{
+		Check(Until(() => Application.loadedLevelName == "Menu"), "the menu loads");
+		Menu.ChooseLanguage(language);
+		Engine.Run(3.5f);
+	}
+
+	/// <summary>From the start to a new single-player game with the player spawned.</summary>
+	protected static GameObject NewGame()
+	{
+		ToMenu();
+		Menu.NewGame();
+		Check(Until(() => Virtual.Player), "the player spawns");
+		Engine.Frame();
+		return Virtual.Player;
+	}
+
+	/// <summary>From the start to a hosted game with the host's player spawned.</summary>
+	protected static GameObject Host(string name = "Tester", string server = "Woods")
+	{
+		ToMenu();
+		Manager.Username(name);
+		Manager.ServerName(server);
+		Engine.Frame();
+		Manager.StartServer();
+		Check(Until(() => Virtual.Player), "the host's player spawns");
+		Engine.Frame();
+		return Virtual.Player;
+	}
+
+	protected static void Check(bool condition, string what)
+	{
+		if (!condition) throw new Xunit.Sdk.XunitException(what + "\n" + string.Join("\n", Engine.Log.TakeLast(20)));
+	}
+
+	protected static Inventory3D Inv => Virtual.Player.GetComponent<Inventory3D>();
+	protected static void Hide(string name) => GameObject.Find(name).SetActive(false);
+}
