@@ -198,8 +198,8 @@ public static class Scenes
 			GameObject gray = Obj("Gray", g.transform), normal = Obj("Normal", g.transform, active: false);
 			var parts = new BuildItem[4];
 			for (int i = 0; i < 4; i++) parts[i] = new BuildItem { Gray = new GameObject[0], Normal = new GameObject[0] };
-			parts[0] = new BuildItem { Gray = Enumerable.Range(0, wood).Select(i => Obj("WoodGray" + i, gray.transform)).ToArray(), Normal = Enumerable.Range(0, wood).Select(i => Obj("Wood" + i, normal.transform)).ToArray() };
-			parts[1] = new BuildItem { Gray = new[] { Obj("StoneGray", gray.transform) }, Normal = new[] { Obj("Stone", normal.transform) } };
+			parts[0] = new BuildItem { Gray = Enumerable.Range(0, wood).Select(i => Obj("WoodPartGray" + i, gray.transform)).ToArray(), Normal = Enumerable.Range(0, wood).Select(i => Obj("WoodPart" + i, normal.transform)).ToArray() };
+			parts[1] = new BuildItem { Gray = new[] { Obj("StonePartGray", gray.transform) }, Normal = new[] { Obj("StonePart", normal.transform) } };
 			MonoBehaviour script = storage
 				? Add<Storage>(g, s => { s.MaxDist = 4; s.rend = render; s.Woods = Enumerable.Range(0, 4).Select(i => Obj("StoredWood" + i, g.transform, active: false)).ToArray(); })
 				: (MonoBehaviour)Add<Sleep>(g);
@@ -327,7 +327,7 @@ public static class Scenes
 		{
 			var objects = Enumerable.Range(0, count).Select(i =>
 			{
-				GameObject o = Obj(name + i, items.transform, column % 7 - 3f, (craft ? -1.8f : column < 7 ? 1.2f : -0.3f) + i * 0.3f, 5);
+				GameObject o = Obj((craft ? "Craft" : "") + name + i, items.transform, column % 7 - 3f, (craft ? -1.8f : column < 7 ? 1.2f : -0.3f) + i * 0.3f, 5);
 				Box(o, 0.5f, 0.25f, 0.5f);
 				Add<Tag>(o, tg => { tg.myTag = name; tg.InCraft = craft; });
 				return o;
@@ -335,7 +335,7 @@ public static class Scenes
 			return new Item { Name = name, myTag = name, Do = use, Objects = objects, CanEat = use == InvDo.Eat };
 		}
 		var kinds = new[] { ("Wood", InvDo.None, 4), ("Stone", InvDo.None, 3), ("Apple", InvDo.Eat, 3), ("Meat", InvDo.Eat, 3), ("Medkit", InvDo.Health, 2), ("Energy", InvDo.Force, 2),
-			("Bandage", InvDo.Bandage, 2), ("Painkiller", InvDo.Painkiller, 2), ("Axe", InvDo.Weapon, 1), ("Gun", InvDo.Weapon, 1), ("Launcher", InvDo.Weapon, 1), ("Ammo", InvDo.None, 3), ("Grenade", InvDo.None, 3) };
+			("Bandage", InvDo.Bandage, 2), ("Painkiller", InvDo.Painkiller, 2), ("Axe", InvDo.Weapon, 2), ("Gun", InvDo.Weapon, 1), ("Launcher", InvDo.Weapon, 1), ("Ammo", InvDo.None, 3), ("Grenade", InvDo.None, 3) };
 		inv.Items = kinds.Select((k, i) => Stack(k.Item1, k.Item2, k.Item3, i, false)).ToArray();
 		inv.CraftItems = new[] { Stack("Wood", InvDo.None, 2, 0, true), Stack("Stone", InvDo.None, 2, 1, true), Stack("Axe", InvDo.Weapon, 1, 2, true) };
 		inv.Recipes = new[] { new Recipe { Name = new[] { "Wood", "Stone" }, HowMuch = new[] { 1, 1 }, EndItem = "Axe" } };
@@ -539,6 +539,7 @@ public static class Scenes
 			l.Types = new[] { new MaxType { Name = "Food", Type = 0, MaxCount = 2 }, new MaxType { Name = "Ammo", Type = 1, MaxCount = 1 } };
 		});
 		Add<MultyControl>(system);
+		Add<AllGetItem>(system);
 
 		GameObject loadCam = Obj("LoadingCamera", null, 0, 20, 0, "LoadingCamera");
 		Add<Camera>(loadCam);

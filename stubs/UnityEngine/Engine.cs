@@ -30,6 +30,8 @@ namespace UnityEngine
 		public static bool MakingPrefab;
 		public static int Frames { get; private set; }
 
+		static Engine() => ThreadPool.SetMinThreads(8, 8);
+
 		public static void AddScene(string name, Action build) { scenes.RemoveAll(s => s.Name == name); scenes.Add((name, build)); }
 		public static IReadOnlyList<string> SceneNames => scenes.Select(s => s.Name).ToList();
 
@@ -211,7 +213,8 @@ namespace UnityEngine
 			foreach (var d in pendingDestroy.Where(d => d.At <= Time.time + 1e-4f).ToList()) { pendingDestroy.Remove(d); DestroyNow(d.Target); }
 			if (pendingLevel is int level) { pendingLevel = null; LoadScene(level); }
 			Input.EndFrame();
-			Thread.Yield();
+			// A frame lasts long enough for queued worker items, which coroutines wait on, to start.
+			for (int i = 0; i < 200 && ThreadPool.PendingWorkItemCount > 0; i++) Thread.Sleep(1);
 		}
 
 		static List<MonoBehaviour> Behaviours() => Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
@@ -253,7 +256,6 @@ namespace UnityEngine
 			{
 				if (condition()) return true;
 				Frame();
-				if (Routines.Count > 0) Thread.Sleep(0);
 			}
 			return condition();
 		}
