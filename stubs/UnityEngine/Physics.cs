@@ -237,7 +237,7 @@ namespace UnityEngine
 			return best;
 		}
 
-		/// <summary>One fixed step: bodies move, then trigger messages go to both objects of each pair.</summary>
+		/// <summary>One fixed step: bodies move, then trigger messages go to both objects of each pair, exits first.</summary>
 		internal static void Step()
 		{
 			foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>()) if (!r.destroyed) r.Simulate();
@@ -250,8 +250,8 @@ namespace UnityEngine
 					bool moving = trigger.attachedRigidbody || other.attachedRigidbody || trigger is CharacterController || other is CharacterController;
 					if (moving && trigger.bounds.Intersects(other.bounds) && !now.Contains((other, trigger))) now.Add((trigger, other));
 				}
-			foreach (var pair in now) Notify(pair, overlapping.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
 			foreach (var pair in overlapping.Where(p => !now.Contains(p) && p.Item1.Live && p.Item2.Live)) Notify(pair, "OnTriggerExit");
+			foreach (var pair in now) Notify(pair, overlapping.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
 			overlapping = now;
 		}
 

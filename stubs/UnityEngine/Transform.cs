@@ -52,7 +52,13 @@ namespace UnityEngine
 		public Transform root => parentTransform is null ? this : parentTransform.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public Transform Find(string n) => children.Find(c => c.name == n);
+		/// <summary>A child by name, or a descendant by a path of names separated by '/'.</summary>
+		public Transform Find(string n)
+		{
+			Transform t = this;
+			foreach (string part in n.Split('/')) if (!(t = t?.children.Find(c => c.name == part))) return null;
+			return t;
+		}
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		public void LookAt(Transform target) => LookAt(target.position);
