@@ -407,6 +407,9 @@ public static class Scenes
 		Add<AxeControl>(axe, a =>
 		{
 			a.mobile = mobile; a.Animations = anims; Anim(axe, clips); a.cameraCast = cam.transform; a.HitGameObject = p.Hits; a.harvest = harvest;
+			axe.layer = IgnoreRaycast;
+			Box(axe, 0.2f, 0.2f, 0.2f, 0, true);
+			Add<Rigidbody>(axe, r => r.isKinematic = true);
 			a.FireDistance = 6; a.Force = 1; a.renders = new Renderer[] { Model("Blade", axe.transform) }; a.Blood = new Texture[] { Tex("Clean"), Tex("Bloody1"), Tex("Bloody2") };
 			a.Mask = ~(1 << IgnoreRaycast); a.RC = rc; a.CanWood = true; a.WeaponName = "Axe"; a.AS = Add<AudioSource>(axe);
 			a.Sounds = new[] { "Untagged", "MainTerrain", "Tree", "Enemy", "Player" }.Select(s => new SoundBase { Tag = s, Audio = new[] { Clip("Hit" + s, 0.2f) } }).ToArray();
@@ -567,6 +570,8 @@ public static class Scenes
 		// Only buildings the player places are saved; these belong to the scene.
 		bed.tag = storage.tag = "Untagged";
 
+		GameObject water = Obj("Pond", null, 30, 0, 30, "water");
+		Box(water, 10, 2, 10, 1, true);
 		GameObject torch = Obj("Torch", null, 5, 0, -5);
 		Add<Torchelight>(torch, t => { t.TorchLight = Obj("TorchFlame", torch.transform, 0, 1, 0); Add<Light>(t.TorchLight); });
 		Add<TorchSlider>(torch, s => { s.TorcheObj = torch; s.SkinSlider = new GUISkin(); });

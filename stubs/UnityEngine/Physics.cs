@@ -231,7 +231,7 @@ namespace UnityEngine
 			{
 				if (c.isTrigger || c.transform.root == self.transform.root) continue;
 				Bounds b = c.bounds;
-				if (b.max.y > below || b.min.x > box.max.x || b.max.x < box.min.x || b.min.z > box.max.z || b.max.z < box.min.z) continue;
+				if (b.max.y > below || b.min.x >= box.max.x || b.max.x <= box.min.x || b.min.z >= box.max.z || b.max.z <= box.min.z) continue;
 				if (best == null || b.max.y > best) { best = b.max.y; surface = c; }
 			}
 			return best;
