@@ -89,6 +89,7 @@ public class AIMain : MonoBehaviour {
 				if((View.isMine && InNetwork) || !InNetwork)
 				{
 					GetMoreEnemy();
+					ChangeState();
 				}
 			}
 			agent.speed = Speed;

@@ -281,6 +281,7 @@ namespace UnityEngine
 			objects.Clear(); pendingDestroy.Clear(); Routines.Clear(); Invokes.Clear(); seen.Clear(); Log.Clear();
 			pendingLevel = null; Suspend = 0; Frames = 0; MakingPrefab = false;
 			Time.time = 0; Time.levelStart = 0;
+			Random.InitState(0);
 			PlayerPrefs.DeleteAll();
 			Input.Reset();
 			Network.ResetAll();

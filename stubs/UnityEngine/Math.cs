@@ -186,6 +186,7 @@ namespace UnityEngine
 	public static class Random
 	{
 		internal static System.Random rng = new System.Random();
+		public static void InitState(int seed) => rng = new System.Random(seed);
 		/// <summary>The int overload excludes max; a max not above min gives min.</summary>
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
 		/// <summary>The float overload includes max.</summary>

@@ -1,0 +1,140 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MobTests : Play
+{
+	static GameObject Start()
+	{
+		GameObject player = NewGame();
+		Hide("MobSpawner");
+		player.transform.position = Vector3.zero;
+		Engine.Frame();
+		return player;
+	}
+
+	static AIMain Zombie(float x, float z)
+	{
+		var zombie = (GameObject)Object.Instantiate(Scenes.P.Zombie, new Vector3(x, 0, z), Quaternion.identity);
+		Engine.Frame();
+		return zombie.GetComponent<AIMain>();
+	}
+
+	[Fact]
+	public void AZombiePatrolsGroundWaypointsChasesAndBitesANearPlayerAndGivesUpFarAway()
+	{
+		GameObject player = Start();
+		Health hp = player.GetComponent<Health>();
+		AIMain ai = Zombie(60, 0);
+		GameObject[] points = ai.GetComponentInChildren<WaypointManager>().waypointList;
+		Assert.All(points, p => Assert.Equal(0, p.transform.position.y));
+		Assert.Equal(750, ai.Health);
+		Assert.Equal(new[] { false, true }, ai.Model.GetComponentsInChildren<DamageRegion>().Select(d => d.head));
+		Engine.Run(0.2f);
+		Assert.Equal(AIState.Patrol, ai.AiState);
+		NavMeshAgent agent = ai.GetComponent<NavMeshAgent>();
+		// The waypoints are the zombie's children: their ground positions are taken at Start.
+		Vector3 Ground(GameObject point) => point.transform.position - (ai.transform.position - new Vector3(60, 0, 0));
+		Assert.True((Ground(points[0]) - agent.destination).magnitude < 0.01f);
+		Assert.True(ai.anim.GetFloat("Speed") > 0);
+		Vector3 first = Ground(points[0]), second = Ground(points[1]);
+		Assert.True(Until(() => (ai.transform.position - first).sqrMagnitude < 8, 20));
+		float arrived = Time.time;
+		Assert.True(Until(() => agent.destination != first, 3));
+		Assert.InRange(Time.time - arrived, ai.WaypointWait - 0.05f, ai.WaypointWait + 0.05f);
+		Assert.True((first - ai.transform.position).magnitude <= ai.Speed * Time.deltaTime + 0.01f);
+		Assert.True((second - agent.destination).magnitude < 0.01f);
+
+		player.transform.position = ai.transform.position + new Vector3(8, 0, 0);
+		Assert.True(Until(() => ai.AiState == AIState.GoTo, 8));
+		Assert.Equal(player.transform, ai.curEnemy);
+		Assert.True(Until(() => hp.health < 100, 10));
+		Assert.Equal(100 - 1000, hp.health);
+		Assert.True(ai.anim.GetBool("DoMelee"));
+		Engine.Frame();
+		Assert.False(ai.anim.GetBool("DoMelee"));
+		Engine.Run(1f);
+		Assert.Equal(100 - 2000, hp.health);
+
+		player.transform.position = ai.transform.position + new Vector3(0, 0, 170);
+		Assert.True(Until(() => ai.AiState == AIState.Patrol, 2));
+	}
+
+	[Fact]
+	public void DamageLowersHealthAHeadHitKillsAndTheBodyRagdollsLeavesMeatAndGoes()
+	{
+		Start();
+		AIMain ai = Zombie(60, 0);
+		ai.Model.Find("Body").SendMessage("ApplyDamage", 100f);
+		Assert.Equal(650, ai.Health);
+		Assert.All(ai.Model.GetComponentsInChildren<Rigidbody>(), r => Assert.True(r.isKinematic));
+
+		ai.Model.Find("Head").SendMessage("ApplyDamage", 1f);
+		Assert.Equal(0, ai.Health);
+		Assert.False(ai.HeadDisable.activeSelf);
+		GameObject head = Object.FindObjectsOfType<MeshRenderer>().Single(r => r.name == "Head(Clone)").gameObject;
+		RandomTex skin = ai.GetComponentInChildren<RandomTex>();
+		Assert.Same(skin.Texture2[skin.RandomT], head.GetComponent<Renderer>().material.mainTexture);
+		Engine.Frame();
+		Assert.All(ai.Model.GetComponentsInChildren<Rigidbody>(), r => Assert.False(r.isKinematic));
+		Assert.Contains(Object.FindObjectsOfType<GetItem>(), i => i.name == "Meat(Clone)");
+		Assert.False(ai.anim.enabled);
+		Engine.Run(9.9f);
+		Assert.True(ai);
+		Assert.True(Until(() => !ai, 0.2f));
+	}
+
+	[Fact]
+	public void MobsSpawnNearPlayersUpToTheLimitsAreRemovedFarAwayAndAreHeardNearby()
+	{
+		GameObject player = NewGame();
+		player.transform.position = Vector3.zero;
+		MSpawn spawner = Object.FindObjectsOfType<MSpawn>().Single();
+		ZombieSound sound = spawner.GetComponent<ZombieSound>();
+		Engine.Run(0.1f);
+		Assert.Single(spawner.mobs);
+		Assert.True((spawner.mobs[0].position - new Vector3(40, 0, 40)).magnitude < 1);
+		Engine.Run(3);
+		Assert.Equal(2, spawner.mobs.Count);
+		Engine.Run(6);
+		Assert.Equal(2, spawner.mobs.Count);
+		Assert.False(sound.PlayHere.isPlaying);
+
+		player.transform.position = spawner.mobs[0].position + new Vector3(15, 0, 0);
+		Assert.True(Until(() => sound.PlayHere.isPlaying, 2.1f));
+		Assert.Equal("Groan", sound.PlayHere.clip.name);
+		Assert.True(Until(() => sound.PlayHere.volume >= 1, 1.1f));
+		Transform[] first = spawner.mobs.ToArray();
+		player.transform.position = new Vector3(190, 0, 190);
+		Assert.True(Until(() => first.All(m => !m), 8.1f));
+		Assert.True(Until(() => !sound.PlayHere.isPlaying, 1.1f));
+		Engine.Run(3);
+		Assert.DoesNotContain(spawner.mobs, m => m);
+	}
+
+	[Fact]
+	public void LootSpawnsAtFreePointsAwayFromPlayersWithinEachLimit()
+	{
+		GameObject player = NewGame();
+		Hide("MobSpawner");
+		LootSpawn loot = Object.FindObjectsOfType<LootSpawn>().Single();
+		Engine.Run(0.5f);
+		Assert.True(Until(() => loot.SpawnPoints.All(p => p.SpawnedObject), 12));
+		GetItem[] spawned = loot.SpawnPoints.Select(p => p.SpawnedObject.GetComponent<GetItem>()).ToArray();
+		Assert.Equal((2, 1), (spawned.Count(i => i.Name == "Apple"), spawned.Count(i => i.Name == "Ammo")));
+		Assert.All(loot.SpawnPoints, p => Assert.Equal(p.spawnPoint.position, p.SpawnedObject.transform.position));
+		Loot apples = loot.Loots[0];
+		Assert.True(apples.NextSpawn - apples.SpawnDelay > 0);
+
+		SpawnPoint taken = loot.SpawnPoints.First(p => p.SpawnedObject.GetComponent<GetItem>().Name == "Apple");
+		player.transform.position = taken.spawnPoint.position + new Vector3(50, 0, 0);
+		Engine.Run(7.1f);
+		Object.Destroy(taken.SpawnedObject);
+		Engine.Run(15);
+		Assert.False(taken.SpawnedObject);
+		player.transform.position = Vector3.zero;
+		Engine.Run(7.1f);
+		Assert.True(Until(() => taken.SpawnedObject, 10));
+		Assert.Equal("Apple", taken.SpawnedObject.GetComponent<GetItem>().Name);
+	}
+}
