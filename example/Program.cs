@@ -26,7 +26,8 @@ public static class Program
 			if (words.Length == 0) continue;
 			Console.WriteLine("> " + line);
 			try { Run(words); }
-			catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) { Console.WriteLine("? " + e.Message); }
+			catch (TargetInvocationException e) { Debug.LogError(e.InnerException); }
+			catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is InvalidCastException) { Console.WriteLine("? " + e.Message); }
 			PrintTexts();
 		}
 	}

@@ -331,11 +331,17 @@ namespace UnityEngine
 
 	public static class Debug
 	{
+		static string last;
+		/// <summary>Keeps every line in Engine.Log and writes it to the console, collapsing a line repeated at once.</summary>
 		static void Write(string kind, object message)
 		{
 			string line = kind + message;
-			lock (Engine.Log) Engine.Log.Add(line);
-			Console.WriteLine(line);
+			lock (Engine.Log)
+			{
+				Engine.Log.Add(line);
+				if (line != last) Console.WriteLine(line);
+				last = line;
+			}
 		}
 		public static void Log(object message) => Write("", message);
 		public static void LogWarning(object message) => Write("Warning: ", message);

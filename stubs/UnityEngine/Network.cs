@@ -41,6 +41,7 @@ namespace UnityEngine
 		public bool passwordProtected;
 		public string[] ip = new string[0];
 		internal string password = "";
+		internal bool down;
 	}
 
 	/// <summary>An RPC call meant for other peers, as the host's part reads it.</summary>
@@ -79,7 +80,12 @@ namespace UnityEngine
 			if (remote) Network.Sent.Add(new SentRPC { View = this, Name = name, Mode = mode, Args = args });
 			if (mode == RPCMode.AllBuffered || mode == RPCMode.OthersBuffered)
 				Network.Buffered.Add((this, Network.player, name, args));
-			if (!local) return;
+			if (local) Invoke(name, args);
+		}
+
+		/// <summary>Calls the [RPC] method by name on this view's object, as an arriving call does.</summary>
+		internal void Invoke(string name, object[] args)
+		{
 			bool found = false;
 			foreach (MonoBehaviour b in gameObject.components.OfType<MonoBehaviour>().ToList())
 				for (Type t = b.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
@@ -128,10 +134,10 @@ namespace UnityEngine
 		}
 
 		public static NetworkConnectionError Connect(HostData host) => Connect(host, "");
-		/// <summary>A listed host answers on the next frame; one that is not listed never does.</summary>
+		/// <summary>A listed host answers on the next frame; one that is not listed, or is down, never does.</summary>
 		public static NetworkConnectionError Connect(HostData host, string password)
 		{
-			if (MasterServer.Known(host)) { connecting = host; connectingPassword = password ?? ""; connectFrame = Engine.Frames; }
+			if (MasterServer.Known(host) && !host.down) { connecting = host; connectingPassword = password ?? ""; connectFrame = Engine.Frames; }
 			return NetworkConnectionError.NoError;
 		}
 
@@ -238,17 +244,21 @@ namespace UnityEngine
 		/// <summary>Calls meant for other peers, in the order they were made.</summary>
 		public static IReadOnlyList<SentRPC> SentRPCs => Network.Sent;
 
-		/// <summary>Lists another game on the master server, with the password it asks for.</summary>
-		public static HostData AddHost(string gameType, string gameName, string comment, int connectedPlayers, int playerLimit, string password)
+		/// <summary>Lists another game on the master server, with the password it asks for; one that is down never answers.</summary>
+		public static HostData AddHost(string gameType, string gameName, string comment, int connectedPlayers, int playerLimit, string password, bool down = false)
 		{
 			var h = new HostData
 			{
+				down = down,
 				gameType = gameType, gameName = gameName, comment = comment, connectedPlayers = connectedPlayers, playerLimit = playerLimit,
 				passwordProtected = password != "", password = password, ip = new[] { "remote" }, port = 25001
 			};
 			MasterServer.Add(h);
 			return h;
 		}
+
+		/// <summary>Delivers an RPC from a remote peer to this peer's copy of the view.</summary>
+		public static void Receive(NetworkView view, string name, params object[] args) => view.Invoke(name, args);
 
 		/// <summary>Connects a remote client to this server; the server gets OnPlayerConnected.</summary>
 		public static NetworkPlayer ConnectClient(int pingMs = 0)
@@ -262,7 +272,6 @@ namespace UnityEngine
 		/// <summary>Instantiates as Network.Instantiate does, with new view ids owned by the given peer.</summary>
 		public static Object InstantiateFor(NetworkPlayer owner, Object prefab, Vector3 position, Quaternion rotation)
 		{
-			GameObject source = prefab as GameObject ?? ((Component)prefab).gameObject;
 			Suspend++;
 			Object copy;
 			try { copy = Object.Instantiate(prefab, position, rotation); }
