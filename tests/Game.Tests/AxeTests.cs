@@ -8,12 +8,8 @@ public class AxeTests : Play
 
 	static GameObject StartWithAxe()
 	{
-		GameObject player = NewGame();
-		Hide("MobSpawner");
-		player.transform.position = Vector3.zero;
-		Inv.AddItem("Axe", 1);
-		player.SendMessage("NewWeapon", "Axe");
-		Engine.Run(0.5f);
+		GameObject player = QuietGame();
+		Equip("Axe");
 		Axe = Object.FindObjectsOfType<AxeControl>().Single();
 		return player;
 	}

@@ -4,14 +4,6 @@ using Xunit;
 
 public class MobTests : Play
 {
-	static GameObject Start()
-	{
-		GameObject player = NewGame();
-		Hide("MobSpawner");
-		player.transform.position = Vector3.zero;
-		Engine.Frame();
-		return player;
-	}
 
 	static AIMain Zombie(float x, float z)
 	{
@@ -23,7 +15,7 @@ public class MobTests : Play
 	[Fact]
 	public void AZombiePatrolsGroundWaypointsChasesAndBitesANearPlayerAndGivesUpFarAway()
 	{
-		GameObject player = Start();
+		GameObject player = QuietGame();
 		Health hp = player.GetComponent<Health>();
 		AIMain ai = Zombie(60, 0);
 		GameObject[] points = ai.GetComponentInChildren<WaypointManager>().waypointList;
@@ -63,7 +55,7 @@ public class MobTests : Play
 	[Fact]
 	public void DamageLowersHealthAHeadHitKillsAndTheBodyRagdollsLeavesMeatAndGoes()
 	{
-		Start();
+		QuietGame();
 		AIMain ai = Zombie(60, 0);
 		ai.Model.Find("Body").SendMessage("ApplyDamage", 100f);
 		Assert.Equal(650, ai.Health);
@@ -115,8 +107,7 @@ public class MobTests : Play
 	[Fact]
 	public void LootSpawnsAtFreePointsAwayFromPlayersWithinEachLimit()
 	{
-		GameObject player = NewGame();
-		Hide("MobSpawner");
+		GameObject player = QuietGame();
 		LootSpawn loot = Object.FindObjectsOfType<LootSpawn>().Single();
 		Engine.Run(0.5f);
 		Assert.True(Until(() => loot.SpawnPoints.All(p => p.SpawnedObject), 12));

@@ -51,6 +51,16 @@ public abstract class Play : IDisposable
 		return Virtual.Player;
 	}
 
+	/// <summary>A new game with no mobs spawning and the player at the origin.</summary>
+	protected static GameObject QuietGame()
+	{
+		GameObject player = NewGame();
+		Hide("MobSpawner");
+		player.transform.position = Vector3.zero;
+		Engine.Frame();
+		return player;
+	}
+
 	/// <summary>From the start to a hosted game with the host's player spawned.</summary>
 	protected static GameObject Host(string name = "Tester", string server = "Woods")
 	{
@@ -70,5 +80,14 @@ public abstract class Play : IDisposable
 	}
 
 	protected static Inventory3D Inv => Virtual.Player.GetComponent<Inventory3D>();
+	protected static bool Holding(string weapon) => Virtual.Player.GetComponent<Weapons>().weapons.Single(w => w.Name == weapon).AllHere.activeInHierarchy;
+
+	/// <summary>Gives the player one of the item and switches to it, as the inventory does.</summary>
+	protected static void Equip(string item)
+	{
+		Inv.AddItem(item, 1);
+		Virtual.Player.SendMessage("NewWeapon", item);
+		Engine.Run(0.5f);
+	}
 	protected static void Hide(string name) => GameObject.Find(name).SetActive(false);
 }

@@ -7,15 +7,6 @@ using Object = UnityEngine.Object;
 
 public class PlayerTests : Play
 {
-	static bool Holding(string weapon) => Virtual.Player.GetComponent<Weapons>().weapons.Single(w => w.Name == weapon).AllHere.activeInHierarchy;
-
-	static void Equip(string item)
-	{
-		Inv.AddItem(item, 1);
-		Virtual.Player.SendMessage("NewWeapon", item);
-		Engine.Run(0.5f);
-	}
-
 	[Fact]
 	public void KeysMoveThePlayerRunCrouchAndLieProneWithTheMatchingAnimations()
 	{

@@ -7,8 +7,7 @@ public class SoundAndLightTests : Play
 	[Fact]
 	public void FootstepsFollowTheGroundUnderfootAndTheLoopFollowsThem()
 	{
-		GameObject player = NewGame();
-		Hide("MobSpawner");
+		GameObject player = QuietGame();
 		AdvFootstepSystem steps = player.GetComponent<AdvFootstepSystem>();
 		AudioSource[] feet = player.transform.Find("Feet").GetComponentsInChildren<AudioSource>();
 		string[] Heard() => feet.SelectMany(f => f.Played).Select(c => c.name).ToArray();
@@ -46,11 +45,8 @@ public class SoundAndLightTests : Play
 	[Fact]
 	public void TheLightKeyLightsTheFlashlightAndTheLighterAndTheSliderSetsTheTorch()
 	{
-		GameObject player = NewGame();
-		Hide("MobSpawner");
-		Inv.AddItem("Flashlight", 1);
-		player.SendMessage("NewWeapon", "Flashlight");
-		Engine.Run(0.5f);
+		GameObject player = QuietGame();
+		Equip("Flashlight");
 		Assert.False(GameObject.Find("Beam"));
 		Engine.Tap(KeyCode.F);
 		Engine.Frame();
@@ -60,9 +56,7 @@ public class SoundAndLightTests : Play
 		Engine.Frame();
 		Assert.False(GameObject.Find("Beam"));
 
-		Inv.AddItem("Lighter", 1);
-		player.SendMessage("NewWeapon", "Lighter");
-		Engine.Run(0.5f);
+		Equip("Lighter");
 		Lighter lighter = Object.FindObjectsOfType<Lighter>().Single();
 		lighter.animHere.Played.Clear();
 		Engine.Tap(KeyCode.F);

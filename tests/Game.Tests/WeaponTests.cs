@@ -6,28 +6,14 @@ using Xunit;
 public class WeaponTests : Play
 {
 	static Weapons Hands => Virtual.Player.GetComponent<Weapons>();
-	static bool Holding(string weapon) => Hands.weapons.Single(w => w.Name == weapon).AllHere.activeInHierarchy;
-	static GameObject Start()
-	{
-		GameObject player = NewGame();
-		Hide("MobSpawner");
-		player.transform.position = Vector3.zero;
-		Engine.Run(0.5f);
-		return player;
-	}
-	static void Take(string item)
-	{
-		Inv.AddItem(item, 1);
-		Virtual.Player.SendMessage("NewWeapon", item);
-		Engine.Run(0.5f);
-	}
 
 	[Fact]
 	public void NewWeaponSwapsHandsByTheOneAndTwoHandRulesAndActivatesAfterRaising()
 	{
-		Start();
+		QuietGame();
 		Animation upDown = Hands.UpDownAnim;
-		Assert.Equal(("", "Hands"), (Hands.OneWeapon, Hands.TwoWeapon));
+		Assert.True(Until(() => Hands.TwoWeapon == "Hands", 0.5f));
+		Assert.Equal("", Hands.OneWeapon);
 		Inv.AddItem("Axe", 1);
 		upDown.Played.Clear();
 		Virtual.Player.SendMessage("NewWeapon", "Axe");
@@ -36,15 +22,15 @@ public class WeaponTests : Play
 		Assert.Equal(new[] { "Down", "Up" }, upDown.Played);
 		Assert.True(Holding("Axe"));
 		Assert.False(Holding("Hands"));
-		Take("Lighter");
+		Equip("Lighter");
 		Assert.Equal(("Lighter", "Axe"), (Hands.OneWeapon, Hands.TwoWeapon));
 		Assert.True(Holding("Axe") && Holding("Lighter"));
-		Take("Flashlight");
+		Equip("Flashlight");
 		Assert.Equal(("Flashlight", "Axe"), (Hands.OneWeapon, Hands.TwoWeapon));
 		Assert.False(Holding("Lighter"));
 
 		Inv.AddItem("Ammo", 1);
-		Take("Gun");
+		Equip("Gun");
 		Assert.Equal("Gun", Hands.TwoWeapon);
 		Assert.False(Holding("Axe") || Holding("Flashlight"));
 		Engine.Press(KeyCode.R);
@@ -67,9 +53,9 @@ public class WeaponTests : Play
 	[Fact]
 	public void TheGunReloadsFiresOneRoundAtATimeAndNotWhileRunningOrInAMenu()
 	{
-		GameObject player = Start();
+		GameObject player = QuietGame();
 		Inv.AddItem("Ammo", 2);
-		Take("Gun");
+		Equip("Gun");
 		MainWeapon gun = Object.FindObjectsOfType<MainWeapon>().Single();
 		Assert.Equal(("Gun", "0/2"), (Find<Text>("WeaponName").text, Find<Text>("WeaponInfo").text));
 		Engine.Press(KeyCode.R);
@@ -122,9 +108,9 @@ public class WeaponTests : Play
 	[Fact]
 	public void TheLauncherReloadsItselfAndHidesItsShellWithNoGrenadesLeft()
 	{
-		Start();
+		QuietGame();
 		Inv.AddItem("Grenade", 1);
-		Take("Launcher");
+		Equip("Launcher");
 		Assert.Equal("1/0", Find<Text>("WeaponInfo").text);
 		Assert.False(GameObject.Find("Shell"));
 		Inv.AddItem("Grenade", 1);
@@ -135,7 +121,7 @@ public class WeaponTests : Play
 	[Fact]
 	public void ABulletHitsOnceWithinFiveUnitsAndAGrenadeHurtsEveryViewInItsRadius()
 	{
-		GameObject player = Start();
+		GameObject player = QuietGame();
 		var target = new GameObject("Target") { tag = "Player" };
 		target.AddComponent<BoxCollider>().size = new Vector3(1, 4, 1);
 		Health hurt = target.AddComponent<Health>();
@@ -147,7 +133,7 @@ public class WeaponTests : Play
 		crate.transform.position = new Vector3(0, 0, -30);
 
 		Inv.AddItem("Ammo", 1);
-		Take("Gun");
+		Equip("Gun");
 		Engine.Press(KeyCode.R);
 		Engine.Run(1.2f);
 		Engine.Release(KeyCode.R);
@@ -173,7 +159,7 @@ public class WeaponTests : Play
 		near.transform.position = new Vector3(0, 0.5f, -3);
 		far.transform.position = new Vector3(0, 0.5f, -12);
 		Inv.AddItem("Grenade", 1);
-		Take("Launcher");
+		Equip("Launcher");
 		Engine.MoveMouse(0, -80);
 		Engine.Tap(KeyCode.Mouse0);
 		Assert.True(Until(() => Object.FindObjectsOfType<Bullet>().Any(), 0.5f));
