@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Posts chat lines, to every peer by RPC in a network game, and shows the last MaxLines of them.
+/// Posts chat lines, to every peer by RPC in a network game, and shows them in ChatText.
 /// </summary>
 public class ChatSystem : MonoBehaviour
 {
@@ -11,7 +11,6 @@ public class ChatSystem : MonoBehaviour
 	public Text ChatText;
 	public Translator ConnectedText;
 	public Translator DisconnectedText;
-	public int MaxLines = 8;
 	List<string> lines = new List<string>();
 
 	public void Connected(string name)
@@ -45,10 +44,6 @@ public class ChatSystem : MonoBehaviour
 	void AddLine(string line)
 	{
 		lines.Add(line);
-		if (lines.Count > MaxLines)
-		{
-			lines.RemoveAt(0);
-		}
 		ChatText.text = string.Join("\n", lines);
 	}
 }
