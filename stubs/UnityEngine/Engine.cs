@@ -33,7 +33,6 @@ namespace UnityEngine
 		static Engine() => ThreadPool.SetMinThreads(8, 8);
 
 		public static void AddScene(string name, Action build) { scenes.RemoveAll(s => s.Name == name); scenes.Add((name, build)); }
-		public static IReadOnlyList<string> SceneNames => scenes.Select(s => s.Name).ToList();
 
 		/// <summary>Makes a prefab: everything the builder creates is an asset, never updated nor found.</summary>
 		public static GameObject Prefab(Func<GameObject> build)
@@ -101,14 +100,6 @@ namespace UnityEngine
 				?? ms.FirstOrDefault(x => x.GetParameters().Length == 0) ?? ms.FirstOrDefault(x => x.GetParameters().Length == 1);
 			if (m == null) return null;
 			object[] args = m.GetParameters().Length == 0 ? null : new[] { hasArg ? arg : null };
-			try { return m.Invoke(target, args); }
-			catch (TargetInvocationException e) { Debug.LogError(e.InnerException.ToString()); return null; }
-		}
-
-		internal static object CallWith(object target, string name, object[] args)
-		{
-			MethodInfo m = Methods(target.GetType(), name).FirstOrDefault(x => x.GetParameters().Length == args.Length);
-			if (m == null) return null;
 			try { return m.Invoke(target, args); }
 			catch (TargetInvocationException e) { Debug.LogError(e.InnerException.ToString()); return null; }
 		}

@@ -165,8 +165,6 @@ namespace UnityEngine
 		internal bool awoken, started;
 
 		public void Invoke(string methodName, float time) => Engine.Invokes.Add(new Engine.Invocation { Owner = this, Method = methodName, At = Time.time + time });
-		public void CancelInvoke() => Engine.Invokes.RemoveAll(i => i.Owner == this);
-		public bool IsInvoking(string methodName) => Engine.Invokes.Any(i => i.Owner == this && i.Method == methodName);
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartRoutine(this, routine, null);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -177,7 +175,6 @@ namespace UnityEngine
 		}
 		public void StopCoroutine(string methodName) { foreach (var r in Engine.Routines.Where(r => r.Owner == this && r.Name == methodName)) r.Done = true; }
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Done = true; }
-		public void StopAllCoroutines() { foreach (var r in Engine.Routines.Where(r => r.Owner == this)) r.Done = true; }
 	}
 
 	public class Coroutine

@@ -63,8 +63,6 @@ namespace UnityEngine
 
 		public void LookAt(Transform target) => LookAt(target.position);
 		public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up);
-		public void Rotate(float x, float y, float z) => localRotation = localRot * Quaternion.Euler(x, y, z);
-		public void Translate(Vector3 v) => position += rotation * v;
 	}
 
 	public class RectTransform : Transform
