@@ -268,6 +268,7 @@ namespace UnityEngine
 		/// <summary>Clears every object, timer, preference, input and network state, and Virtual's statics through the given reset.</summary>
 		public static void Reset()
 		{
+			for (int i = 0; i < 1000 && ThreadPool.PendingWorkItemCount > 0; i++) Thread.Sleep(1);
 			foreach (GameObject g in objects.ToList()) DestroyNow(g);
 			objects.Clear(); pendingDestroy.Clear(); Routines.Clear(); Invokes.Clear(); seen.Clear(); Log.Clear();
 			pendingLevel = null; Suspend = 0; Frames = 0; MakingPrefab = false;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -17,6 +18,9 @@ public abstract class Play : IDisposable
 	{
 		Scenes.Register();
 		Scenes.Reset();
+		// The scripts' worker-thread flags are private statics; a fresh process starts with them cleared.
+		foreach (var (type, flag) in new[] { (typeof(AllGetItem), "CountIT"), (typeof(Harvest), "Counted"), (typeof(ItemPoser), "End") })
+			type.GetField(flag, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Application.dataPath = Path.Combine(Folder, "Data");
 		Application.persistentDataPath = Path.Combine(Folder, "Persistent");
 		Engine.LoadScene(0);
