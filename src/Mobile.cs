@@ -100,9 +100,10 @@ public class Mobile : MonoBehaviour
 	void Show(int button)
 	{
 		shown[button] = true;
-		if (Buttons()[button])
+		GameObject shownButton = Buttons()[button];
+		if (shownButton)
 		{
-			Buttons()[button].SetActive(true);
+			shownButton.SetActive(true);
 		}
 	}
 

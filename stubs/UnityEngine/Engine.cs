@@ -78,7 +78,7 @@ namespace UnityEngine
 			if (Call(b, method, false, null) is IEnumerator e) StartRoutine(b, e, method);
 		}
 
-		static MethodInfo[] Methods(Type type, string name)
+		internal static MethodInfo[] Methods(Type type, string name)
 		{
 			if (!methodCache.TryGetValue((type, name), out MethodInfo[] found))
 			{

@@ -88,17 +88,14 @@ namespace UnityEngine
 		{
 			bool found = false;
 			foreach (MonoBehaviour b in gameObject.components.OfType<MonoBehaviour>().ToList())
-				for (Type t = b.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-				{
-					MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(x => x.Name == name && x.IsDefined(typeof(UnityEngine.RPC)) && x.GetParameters().Length == args.Length);
-					if (m == null) continue;
-					found = true;
-					try { m.Invoke(b, args); }
-					catch (TargetInvocationException e) { Debug.LogError(e.InnerException.ToString()); }
-					catch (ArgumentException e) { Debug.LogError(e.Message); }
-					break;
-				}
+			{
+				MethodInfo m = Engine.Methods(b.GetType(), name).FirstOrDefault(x => x.IsDefined(typeof(UnityEngine.RPC)) && x.GetParameters().Length == args.Length);
+				if (m == null) continue;
+				found = true;
+				try { m.Invoke(b, args); }
+				catch (TargetInvocationException e) { Debug.LogError(e.InnerException.ToString()); }
+				catch (ArgumentException e) { Debug.LogError(e.Message); }
+			}
 			if (!found) Debug.LogError("RPC call failed because the function '" + name + "' does not exist in any script attached to'" + gameObject.name + "'");
 		}
 	}
