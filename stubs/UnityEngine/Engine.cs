@@ -26,6 +26,8 @@ namespace UnityEngine
 
 		/// <summary>Every line written through Debug.</summary>
 		public static readonly List<string> Log = new List<string>();
+		/// <summary>Every sound started, by source and clip, until the host clears it.</summary>
+		public static readonly List<(AudioSource Source, AudioClip Clip)> Sounds = new List<(AudioSource, AudioClip)>();
 		/// <summary>Objects made while this is set are prefabs: assets outside every scene.</summary>
 		public static bool MakingPrefab;
 		public static int Frames { get; private set; }
@@ -59,6 +61,8 @@ namespace UnityEngine
 
 		internal static void Register(GameObject g) { if (!g.asset) objects.Add(g); }
 		internal static IEnumerable<GameObject> Live() => objects.Where(g => !g.destroyed);
+		/// <summary>Every object in the scene, active or not, in the order made.</summary>
+		public static IEnumerable<GameObject> Objects => Live();
 
 		internal static void AwakeTree(GameObject root)
 		{
@@ -270,7 +274,7 @@ namespace UnityEngine
 		{
 			for (int i = 0; i < 1000 && ThreadPool.PendingWorkItemCount > 0; i++) Thread.Sleep(1);
 			foreach (GameObject g in objects.ToList()) DestroyNow(g);
-			objects.Clear(); pendingDestroy.Clear(); Routines.Clear(); Invokes.Clear(); seen.Clear(); Log.Clear();
+			objects.Clear(); pendingDestroy.Clear(); Routines.Clear(); Invokes.Clear(); seen.Clear(); Log.Clear(); Sounds.Clear();
 			pendingLevel = null; Suspend = 0; Frames = 0; MakingPrefab = false;
 			Time.time = 0; Time.levelStart = 0;
 			Random.InitState(0);
@@ -323,16 +327,14 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		static string last;
-		/// <summary>Keeps every line in Engine.Log and writes it to the console, collapsing a line repeated at once.</summary>
+		/// <summary>Keeps every line in Engine.Log and writes it to the console.</summary>
 		static void Write(string kind, object message)
 		{
 			string line = kind + message;
 			lock (Engine.Log)
 			{
 				Engine.Log.Add(line);
-				if (line != last) Console.WriteLine(line);
-				last = line;
+				Console.WriteLine(line);
 			}
 		}
 		public static void Log(object message) => Write("", message);

@@ -136,18 +136,21 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1;
+		/// <summary>A looping source plays until Stop.</summary>
+		public bool loop;
 		float playingUntil = -1;
 		/// <summary>Every clip started on this source, for the host to read.</summary>
 		public List<AudioClip> Played { get; } = new List<AudioClip>();
 		public bool isPlaying => Time.time < playingUntil;
-		public void Play() { if (clip) { Played.Add(clip); playingUntil = Math.Max(playingUntil, Time.time + clip.length); } }
+		public void Play() { if (clip) Begin(clip, loop); }
 		public void Stop() => playingUntil = -1;
 		public void PlayOneShot(AudioClip oneShot) => PlayOneShot(oneShot, 1);
-		public void PlayOneShot(AudioClip oneShot, float volumeScale)
+		public void PlayOneShot(AudioClip oneShot, float volumeScale) { if (oneShot) Begin(oneShot); }
+		void Begin(AudioClip started, bool looping = false)
 		{
-			if (!oneShot) return;
-			Played.Add(oneShot);
-			playingUntil = Math.Max(playingUntil, Time.time + oneShot.length);
+			Played.Add(started);
+			Engine.Sounds.Add((this, started));
+			playingUntil = looping ? float.PositiveInfinity : Math.Max(playingUntil, Time.time + started.length);
 		}
 	}
 

@@ -103,7 +103,7 @@ namespace UnityEngine
 	public static class Network
 	{
 		static bool server, client;
-		static int maxConnections, nextPlayer = 1, connectFrame;
+		static int maxConnections, listenPort, nextPlayer = 1, connectFrame;
 		static HostData connecting;
 		static string connectingPassword;
 		internal static readonly List<NetworkPlayer> clients = new List<NetworkPlayer>();
@@ -119,12 +119,14 @@ namespace UnityEngine
 		public static string incomingPassword = "";
 		public static bool isMessageQueueRunning = true;
 		internal static int MaxConnections => maxConnections;
+		internal static int ListenPort => listenPort;
 
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
 		{
 			if (server || client) return NetworkConnectionError.AlreadyConnectedToServer;
 			server = true;
 			maxConnections = connections;
+			Network.listenPort = listenPort;
 			player = new NetworkPlayer();
 			Engine.Broadcast("OnServerInitialized");
 			return NetworkConnectionError.NoError;
@@ -178,6 +180,8 @@ namespace UnityEngine
 				connecting = null;
 				if (host.passwordProtected && host.password != connectingPassword)
 					Engine.Broadcast("OnFailedToConnect", NetworkConnectionError.InvalidPassword);
+				else if (host.connectedPlayers >= host.playerLimit)
+					Engine.Broadcast("OnFailedToConnect", NetworkConnectionError.TooManyConnectedPlayers);
 				else
 				{
 					client = true;
@@ -189,8 +193,10 @@ namespace UnityEngine
 			MasterServer.Deliver();
 		}
 
+		/// <summary>Ends the session; a game this peer listed leaves the master server with it.</summary>
 		internal static void Reset()
 		{
+			MasterServer.Unregister();
 			server = client = false;
 			connecting = null;
 			clients.Clear(); Buffered.Clear();
@@ -206,20 +212,23 @@ namespace UnityEngine
 	{
 		static readonly List<HostData> hosts = new List<HostData>();
 		static HostData[] answer = new HostData[0];
+		static HostData own;
 		static string requested;
 		static int requestFrame;
 
 		internal static bool Known(HostData h) => hosts.Contains(h);
 		internal static void Add(HostData h) => hosts.Add(h);
+		internal static void Unregister() { hosts.Remove(own); own = null; }
 
-		/// <summary>Lists this peer's server, with its incoming password.</summary>
+		/// <summary>Lists this peer's server, with its incoming password and port, until its session ends.</summary>
 		public static void RegisterHost(string gameTypeName, string gameName, string comment)
 		{
-			hosts.Add(new HostData
+			Unregister();
+			hosts.Add(own = new HostData
 			{
 				gameType = gameTypeName, gameName = gameName, comment = comment, connectedPlayers = 1 + Network.clients.Count,
 				playerLimit = Network.MaxConnections + 1, passwordProtected = Network.incomingPassword != "", password = Network.incomingPassword,
-				ip = new[] { "local" }, port = 25000
+				ip = new[] { "local" }, port = Network.ListenPort
 			});
 		}
 		public static void ClearHostList() => answer = new HostData[0];
@@ -233,7 +242,7 @@ namespace UnityEngine
 			requested = null;
 			Engine.Broadcast("OnMasterServerEvent", MasterServerEvent.HostListReceived);
 		}
-		internal static void Reset() { hosts.Clear(); answer = new HostData[0]; requested = null; }
+		internal static void Reset() { hosts.Clear(); answer = new HostData[0]; requested = null; own = null; }
 	}
 
 	public static partial class Engine

@@ -145,8 +145,8 @@ namespace UnityEngine
 
 		internal IEnumerable<Collider> Own => GetComponentsInChildren<Collider>().Where(c => c.Live && !c.isTrigger && c.attachedRigidbody == this);
 
-		/// <summary>Moves by velocity and gravity, and comes to rest on the first collider or ground below.</summary>
-		internal void Simulate()
+		/// <summary>Moves by velocity and gravity, and comes to rest on the first collider or ground below, or on top of one its box overlaps.</summary>
+		internal void Simulate(List<(Collider, Bounds)> boxes)
 		{
 			if (isKinematic) return;
 			float dt = Time.fixedDeltaTime;
@@ -156,7 +156,7 @@ namespace UnityEngine
 			if (own.Length > 0 && move.y < 0)
 			{
 				Bounds b = own.Select(c => c.bounds).Aggregate((a, c) => new Bounds((Vector3.Min(a.min, c.min) + Vector3.Max(a.max, c.max)) / 2, Vector3.Max(a.max, c.max) - Vector3.Min(a.min, c.min)));
-				if (Physics.SurfaceBelow(this, b, b.min.y + 0.01f, out Collider ground) is float top && b.min.y + move.y <= top)
+				if (Physics.SurfaceBelow(this, b, b.max.y, boxes, out Collider ground) is float top && b.min.y + move.y <= top)
 				{
 					move = new Vector3(move.x, top - b.min.y, move.z);
 					velocity = Vector3.zero;
@@ -178,6 +178,8 @@ namespace UnityEngine
 		static HashSet<(Collider, Collider)> overlapping = new HashSet<(Collider, Collider)>();
 
 		internal static IEnumerable<Collider> All() => Object.FindObjectsOfType<Collider>().Where(c => c.Live);
+		/// <summary>Each live collider with its world box, measured once.</summary>
+		static List<(Collider, Bounds)> Boxes() => All().Select(c => (c, c.bounds)).ToList();
 
 		internal static bool CastBox(Collider c, Bounds b, Ray ray, float maxDistance, out RaycastHit hit)
 		{
@@ -222,15 +224,14 @@ namespace UnityEngine
 			All().Where(c => (c.ClosestPointOnBounds(position) - position).sqrMagnitude <= radius * radius).ToArray();
 
 		/// <summary>The top of the highest solid collider or ground under the box that lies no higher than the given height.</summary>
-		internal static float? SurfaceBelow(Component self, Bounds box, float below) => SurfaceBelow(self, box, below, out _);
-		internal static float? SurfaceBelow(Component self, Bounds box, float below, out Collider surface)
+		internal static float? SurfaceBelow(Component self, Bounds box, float below) => SurfaceBelow(self, box, below, Boxes(), out _);
+		internal static float? SurfaceBelow(Component self, Bounds box, float below, List<(Collider, Bounds)> boxes, out Collider surface)
 		{
 			float? best = null;
 			surface = null;
-			foreach (Collider c in All())
+			foreach (var (c, b) in boxes)
 			{
 				if (c.isTrigger || c.transform.root == self.transform.root) continue;
-				Bounds b = c.bounds;
 				if (b.max.y > below || b.min.x >= box.max.x || b.max.x <= box.min.x || b.min.z >= box.max.z || b.max.z <= box.min.z) continue;
 				if (best == null || b.max.y > best) { best = b.max.y; surface = c; }
 			}
@@ -240,15 +241,16 @@ namespace UnityEngine
 		/// <summary>One fixed step: bodies move, then trigger messages go to both objects of each pair, exits first.</summary>
 		internal static void Step()
 		{
-			foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>()) if (!r.destroyed) r.Simulate();
-			Collider[] all = All().ToArray();
+			List<(Collider, Bounds)> boxes = Boxes();
+			foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>()) if (!r.destroyed) r.Simulate(boxes);
+			boxes = Boxes();
 			var now = new HashSet<(Collider, Collider)>();
-			foreach (Collider trigger in all.Where(c => c.isTrigger))
-				foreach (Collider other in all)
+			foreach (var (trigger, area) in boxes.Where(c => c.Item1.isTrigger))
+				foreach (var (other, box) in boxes)
 				{
-					if (other == trigger || other.transform.root == trigger.transform.root && other.attachedRigidbody == trigger.attachedRigidbody) continue;
+					if (other == trigger || !area.Intersects(box) || other.transform.root == trigger.transform.root && other.attachedRigidbody == trigger.attachedRigidbody) continue;
 					bool moving = trigger.attachedRigidbody || other.attachedRigidbody || trigger is CharacterController || other is CharacterController;
-					if (moving && trigger.bounds.Intersects(other.bounds) && !now.Contains((other, trigger))) now.Add((trigger, other));
+					if (moving && !now.Contains((other, trigger))) now.Add((trigger, other));
 				}
 			foreach (var pair in overlapping.Where(p => !now.Contains(p) && p.Item1.Live && p.Item2.Live)) Notify(pair, "OnTriggerExit");
 			foreach (var pair in now) Notify(pair, overlapping.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");

@@ -69,9 +69,10 @@ public class MobTests : Play
 		Assert.Same(skin.Texture2[skin.RandomT], head.GetComponent<Renderer>().material.mainTexture);
 		Engine.Frame();
 		Assert.All(ai.Model.GetComponentsInChildren<Rigidbody>(), r => Assert.False(r.isKinematic));
-		Assert.Contains(Object.FindObjectsOfType<GetItem>(), i => i.name == "Meat(Clone)");
+		GetItem meat = Object.FindObjectsOfType<GetItem>().Single(i => i.name == "Meat(Clone)");
 		Assert.False(ai.anim.enabled);
 		Engine.Run(9.9f);
+		Assert.Equal(0.25f, meat.transform.position.y, 3);
 		Assert.True(ai);
 		Assert.True(Until(() => !ai, 0.2f));
 	}

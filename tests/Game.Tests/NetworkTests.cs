@@ -40,7 +40,7 @@ public class MultiplayerTests : Play
 		Manager.ServerPort("70000");
 		Manager.StartServer();
 		Assert.Equal("Port must be 1 to 65535", Error);
-		Manager.ServerPort("25000");
+		Manager.ServerPort("26000");
 		Manager.StartServer();
 		Assert.Equal("Set the number of players", Error);
 		Manager.MaxPlayers("4");
@@ -67,7 +67,7 @@ public class MultiplayerTests : Play
 		MasterServer.RequestHostList("SUNKExample");
 		Engine.Frame();
 		HostData listed = MasterServer.PollHostList().Single();
-		Assert.Equal(("Woods", "9", 4, true), (listed.gameName, listed.comment, listed.playerLimit, listed.passwordProtected));
+		Assert.Equal(("Woods", "9", 4, true, 26000), (listed.gameName, listed.comment, listed.playerLimit, listed.passwordProtected, listed.port));
 		Assert.True(Until(() => Virtual.Player, 1));
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.True(Virtual.Player.GetComponent<NetworkView>().isMine);
@@ -110,6 +110,7 @@ public class MultiplayerTests : Play
 		Engine.AddHost("SUNKExample", "Old", "8", 1, 4, "");
 		Engine.AddHost("SUNKExample", "New", "10", 1, 4, "");
 		Engine.AddHost("SUNKExample", "Down", "9", 1, 4, "", down: true);
+		Engine.AddHost("SUNKExample", "Full", "9", 4, 4, "");
 		ToMenu();
 		Manager.Username("Bob");
 		Menu.OpenScreen((int)MainMenu.Multiplayer);
@@ -128,6 +129,12 @@ public class MultiplayerTests : Play
 		Engine.Frame();
 		Assert.Equal("Wrong password", Error);
 		Assert.Equal(MainMenu.Multiplayer, Menu.curMenu);
+		Assert.False(Network.isClient);
+
+		Row("Full").JoinServer();
+		Engine.Frame();
+		Engine.Frame();
+		Assert.Equal("Error: TooManyConnectedPlayers", Error);
 		Assert.False(Network.isClient);
 
 		Row("Down").JoinServer();
@@ -207,6 +214,9 @@ public class SessionTests : Play
 		Assert.False(old);
 		Assert.NotSame(old, Manager);
 		Assert.Single(GameObject.FindGameObjectsWithTag("GameManager"));
+		MasterServer.RequestHostList("SUNKExample");
+		Engine.Frame();
+		Assert.Empty(MasterServer.PollHostList());
 	}
 
 	[Fact]

@@ -130,7 +130,7 @@ public class WeaponTests : Play
 		crate.AddComponent<BoxCollider>().size = new Vector3(1, 4, 1);
 		Rigidbody pushed = crate.AddComponent<Rigidbody>();
 		pushed.useGravity = false;
-		crate.transform.position = new Vector3(0, 0, -30);
+		crate.transform.position = new Vector3(0, 2.5f, -30);
 
 		Inv.AddItem("Ammo", 1);
 		Equip("Gun");
