@@ -60,12 +60,12 @@ public static class Scenes
 	static BoxCollider Box(GameObject g, float sx, float sy, float sz, float cy = 0, bool trigger = false) =>
 		Add<BoxCollider>(g, b => { b.size = new Vector3(sx, sy, sz); b.center = new Vector3(0, cy, 0); b.isTrigger = trigger; });
 
-	/// <summary>A translator with its English and Russian texts.</summary>
-	static Translator Words(string name, Transform parent, string english, string russian, bool show = true)
+	/// <summary>A translator with its English, Russian and Chinese texts (Langs 0, 1 and 5).</summary>
+	static Translator Words(string name, Transform parent, string english, string russian, string chinese, bool show = true)
 	{
 		GameObject g = Obj(name, parent);
 		if (show) Add<Text>(g);
-		return Add<Translator>(g, t => { t.Text = new string[23]; t.Text[0] = english; t.Text[1] = russian; t.Show = show; });
+		return Add<Translator>(g, t => { t.Text = new string[23]; t.Text[0] = english; t.Text[1] = russian; t.Text[5] = chinese; t.Show = show; });
 	}
 
 	static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false);
@@ -99,6 +99,8 @@ public static class Scenes
 		public GameObject HitDefault, HitWood, HitConcrete, HitDirt, Blood, BloodHead, Explosion, Head;
 		public GameObject Wood, Stone, Apple, Meat, Ammo, Grenade, Bullet, GrenadeShell, Zombie;
 		public GameObject FallingTree, BreakableTree, Bed, Storage, PreSpawn, Player;
+		/// <summary>Every loot item the player can pick up, and drop again.</summary>
+		public GameObject[] Loots;
 		public PartPrefab Hits;
 
 		public Prefabs()
@@ -108,6 +110,8 @@ public static class Scenes
 			Hits = new PartPrefab { Default = HitDefault, Wood = HitWood, Concrete = HitConcrete, Dirt = HitDirt, Blood = new[] { Blood } };
 			Head = Engine.Prefab(() => { GameObject g = Obj("Head"); Add<MeshRenderer>(g); return g; });
 			Wood = Loot("Wood"); Stone = Loot("Stone"); Apple = Loot("Apple"); Meat = Loot("Meat"); Ammo = Loot("Ammo"); Grenade = Loot("Grenade");
+			Loots = new[] { Wood, Stone, Apple, Meat, Ammo, Grenade }
+				.Concat(new[] { "Gun", "Launcher", "Medkit", "Energy", "Bandage", "Painkiller", "Lighter", "Flashlight" }.Select(Loot)).ToArray();
 			Bullet = Engine.Prefab(() =>
 			{
 				GameObject g = Obj("Bullet");
@@ -166,7 +170,7 @@ public static class Scenes
 			PreSpawn = Engine.Prefab(() =>
 			{
 				GameObject g = Obj("PreSpawn");
-				var all = new[] { HitDefault, HitWood, HitConcrete, HitDirt, Blood, BloodHead, Explosion, Wood, Stone, Apple, Meat, Ammo, Grenade, FallingTree, BreakableTree, Bed, Storage };
+				var all = new[] { HitDefault, HitWood, HitConcrete, HitDirt, Blood, BloodHead, Explosion, FallingTree, BreakableTree, Bed, Storage }.Concat(Loots).ToArray();
 				Add<SpawnThe>(g, s => { s.ObjectsBase = all; s.NoBuffered = new bool[all.Length]; });
 				Add<NetworkView>(g);
 				return g;
@@ -315,7 +319,7 @@ public static class Scenes
 			var row = new GameObject("PlayerRow", typeof(RectTransform));
 			row.transform.SetParent(templates.transform, false);
 			l.ReadyPlayerInfo = row; l.PlayerName = Label("Name", row.transform); l.KickButton = Obj("Kick", row.transform);
-			l.PH = Add<PlayerHere>(row, h => { h.Ping = Label("Ping", row.transform); h.KickText = Add<Text>(l.KickButton); h.kick = Words("KickWord", listPanel.transform, "Kick", "Выгнать", false); h.PL = l; });
+			l.PH = Add<PlayerHere>(row, h => { h.Ping = Label("Ping", row.transform); h.KickText = Add<Text>(l.KickButton); h.kick = Words("KickWord", listPanel.transform, "Kick", "Выгнать", "踢出", false); h.PL = l; });
 			l.ChildHandle = new GameObject("Rows", typeof(RectTransform)).transform;
 			l.ChildHandle.SetParent(listPanel.transform, false);
 		});
@@ -327,7 +331,7 @@ public static class Scenes
 		{
 			var objects = Enumerable.Range(0, count).Select(i =>
 			{
-				GameObject o = Obj((craft ? "Craft" : "") + name + i, items.transform, column % 7 - 3f, (craft ? -1.8f : column < 7 ? 1.2f : -0.3f) + i * 0.3f, 5);
+				GameObject o = Obj((craft ? "Craft" : "") + name + i, items.transform, column % 8 - 3.5f, (craft ? -1.8f : column < 8 ? 1.2f : -0.3f) + i * 0.3f, 5);
 				Box(o, 0.5f, 0.25f, 0.5f);
 				Add<Tag>(o, tg => { tg.myTag = name; tg.InCraft = craft; });
 				return o;
@@ -335,12 +339,12 @@ public static class Scenes
 			return new Item { Name = name, myTag = name, Do = use, Objects = objects, CanEat = use == InvDo.Eat };
 		}
 		var kinds = new[] { ("Wood", InvDo.None, 4), ("Stone", InvDo.None, 3), ("Apple", InvDo.Eat, 3), ("Meat", InvDo.Eat, 3), ("Medkit", InvDo.Health, 2), ("Energy", InvDo.Force, 2),
-			("Bandage", InvDo.Bandage, 2), ("Painkiller", InvDo.Painkiller, 2), ("Axe", InvDo.Weapon, 2), ("Gun", InvDo.Weapon, 1), ("Launcher", InvDo.Weapon, 1), ("Ammo", InvDo.None, 3), ("Grenade", InvDo.None, 3) };
+			("Bandage", InvDo.Bandage, 2), ("Painkiller", InvDo.Painkiller, 2), ("Axe", InvDo.Weapon, 2), ("Gun", InvDo.Weapon, 1), ("Launcher", InvDo.Weapon, 1), ("Ammo", InvDo.None, 3), ("Grenade", InvDo.None, 3),
+			("Lighter", InvDo.Weapon, 1), ("Flashlight", InvDo.Weapon, 1) };
 		inv.Items = kinds.Select((k, i) => Stack(k.Item1, k.Item2, k.Item3, i, false)).ToArray();
 		inv.CraftItems = new[] { Stack("Wood", InvDo.None, 2, 0, true), Stack("Stone", InvDo.None, 2, 1, true), Stack("Axe", InvDo.Weapon, 1, 2, true) };
 		inv.Recipes = new[] { new Recipe { Name = new[] { "Wood", "Stone" }, HowMuch = new[] { 1, 1 }, EndItem = "Axe" } };
-		var lootNames = new[] { ("Wood", p.Wood), ("Stone", p.Stone), ("Apple", p.Apple), ("Meat", p.Meat), ("Ammo", p.Ammo), ("Grenade", p.Grenade) };
-		inv.SpawnObjects = lootNames.Select(l => new SpawnBase { Name = l.Item1, myTag = l.Item1, SpawnObject = l.Item2, mySprite = Sprite(l.Item1 + "Icon") }).ToArray();
+		inv.SpawnObjects = p.Loots.Select(l => new SpawnBase { Name = l.name, myTag = l.name, SpawnObject = l, mySprite = Sprite(l.name + "Icon") }).ToArray();
 		inv.SpawnObjectPos = Obj("Drop", t0, 0, 1, 1.5f).transform;
 		inv.AllItems = items; inv.PlayerAll = all; inv.ConvasInv = invCanvas; inv.ConvasGame = hud; inv.Menu = menu; inv.PlayerList = listPanel;
 		inv.hp = hp; inv.mobile = mobile; inv.Weapon = weapons;
@@ -451,38 +455,39 @@ public static class Scenes
 		Transform t = g.transform;
 		GameObject canvas = Obj("MenuCanvas", t);
 		string[] screens = { "MenuScreen", "OptionsScreen", "MultiplayerScreen", "LanguageScreen", "TryConnectScreen" };
-		GameObject[] screenObjects = screens.Select(s => Obj(s, canvas.transform)).ToArray();
+		GameObject[] screenObjects = screens.Select((s, i) => Obj(s, canvas.transform, active: i == 0)).ToArray();
 		Label("Title", screenObjects[0].transform, "New game / Continue / Multiplayer / Options / Language");
+		Label("Servers", screenObjects[2].transform, "Multiplayer: Name / Password / Server name / Port / Players / Host / Refresh / Join");
 		Label("Hint", screenObjects[1].transform, "Sensitivity / Reset / Invert Y");
 		Label("Languages", screenObjects[3].transform, "English / Russian / China");
 		Label("Connecting", screenObjects[4].transform, "Connecting...");
 		Transform words = Obj("Words", canvas.transform).transform;
-		Translator Word(string name, string en, string ru) => Words(name, words, en, ru, false);
+		Translator Word(string name, string en, string ru, string zh) => Words(name, words, en, ru, zh, false);
 		var chat = Add<ChatSystem>(g, c =>
 		{
 			GameObject box = Obj("Chat", t);
 			c.ChatText = Label("ChatText", box.transform);
-			c.ConnectedText = Words("ConnectedWord", box.transform, "connected", "подключился", false);
-			c.DisconnectedText = Words("DisconnectedWord", box.transform, "disconnected", "отключился", false);
+			c.ConnectedText = Words("ConnectedWord", box.transform, "connected", "подключился", "已连接", false);
+			c.DisconnectedText = Words("DisconnectedWord", box.transform, "disconnected", "отключился", "已断开", false);
 		});
 		Add<NetworkManager>(g, n =>
 		{
 			n.Level = "Game"; n.Menu = canvas; n.chatSys = chat; n.errorText = Label("ErrorText", canvas.transform);
 			n.LoadObject = Obj("Loading", t, active: false);
-			n.WrongName = Word("WrongName", "Choose a user name", "Выберите имя");
-			n.WrongPass = Word("WrongPass", "Wrong password", "Неверный пароль");
-			n.WrongPort = Word("WrongPort", "Port must be 1 to 65535", "Порт от 1 до 65535");
-			n.WrongMaxPlayers = Word("WrongMaxPlayers", "Set the number of players", "Укажите число игроков");
-			n.WrongServerName = Word("WrongServerName", "Name the server", "Назовите сервер");
-			n.WrongServerVersion = Word("WrongServerVersion", "The server is older", "Сервер старее");
-			n.WrongYouVersion = Word("WrongYouVersion", "The server is newer", "Сервер новее");
-			n.password = Word("PasswordWord", "[password]", "[пароль]");
-			n.PlayersOnServer = Word("PlayersWord", "players", "игроков");
-			n.Version = Word("VersionWord", "v", "в");
-			n.WrongMyServer = Word("WrongMyServer", "Give the server your own name", "Дайте серверу своё имя");
-			n.VersionShow = Words("VersionShow", canvas.transform, "Version", "Версия");
-			n.CantConnect = Word("CantConnect", "Can't connect", "Не удалось подключиться");
-			n.ErrorTxt = Word("ErrorWord", "Error:", "Ошибка:");
+			n.WrongName = Word("WrongName", "Choose a user name", "Выберите имя", "请选择用户名");
+			n.WrongPass = Word("WrongPass", "Wrong password", "Неверный пароль", "密码错误");
+			n.WrongPort = Word("WrongPort", "Port must be 1 to 65535", "Порт от 1 до 65535", "端口须为 1 到 65535");
+			n.WrongMaxPlayers = Word("WrongMaxPlayers", "Set the number of players", "Укажите число игроков", "请设置玩家人数");
+			n.WrongServerName = Word("WrongServerName", "Name the server", "Назовите сервер", "请为服务器命名");
+			n.WrongServerVersion = Word("WrongServerVersion", "The server is older", "Сервер старее", "服务器版本较旧");
+			n.WrongYouVersion = Word("WrongYouVersion", "The server is newer", "Сервер новее", "服务器版本较新");
+			n.password = Word("PasswordWord", "[password]", "[пароль]", "[密码]");
+			n.PlayersOnServer = Word("PlayersWord", "players", "игроков", "玩家");
+			n.Version = Word("VersionWord", "v", "в", "版本");
+			n.WrongMyServer = Word("WrongMyServer", "Give the server your own name", "Дайте серверу своё имя", "请给服务器起你自己的名字");
+			n.VersionShow = Words("VersionShow", canvas.transform, "Version", "Версия", "版本");
+			n.CantConnect = Word("CantConnect", "Can't connect", "Не удалось подключиться", "无法连接");
+			n.ErrorTxt = Word("ErrorWord", "Error:", "Ошибка:", "错误：");
 			var holder = new GameObject("ServerList", typeof(RectTransform));
 			holder.transform.SetParent(screenObjects[2].transform, false);
 			GameObject templates = Obj("Templates", canvas.transform, active: false);
@@ -559,6 +564,11 @@ public static class Scenes
 
 		Object.Instantiate(P.Wood, new Vector3(0, 0.25f, 6), Quaternion.identity).name = "Wood";
 		Object.Instantiate(P.Stone, new Vector3(1, 0.25f, 6), Quaternion.identity).name = "Stone";
+		// Behind the spawn, all within reach of (1.5, 0, -6), nearest first: the weapons, lights and
+		// remedies and food, then the wood and stone for the axe, a bed and a storage.
+		string[] near = { "Gun", "Ammo", "Ammo", "Ammo", "Launcher", "Grenade", "Grenade", "Lighter", "Flashlight", "Medkit", "Energy", "Bandage", "Painkiller", "Apple", "Stone", "Wood", "Wood", "Stone", "Wood" };
+		for (int i = 0; i < near.Length; i++)
+			Object.Instantiate(P.Loots.First(l => l.name == near[i]), new Vector3(0.2f + i % 5 * 0.65f, 0.25f, -6.025f - i / 5 * 0.65f), Quaternion.identity).name = near[i];
 		GameObject trap = Obj("Trap", null, 10, 0, -10);
 		Box(trap, 2, 1, 2, 0.5f, true);
 		Add<Trap>(trap, t => { t.animHere = Anim(trap, "Idle", "Attack:0.5"); t.DMG = 5; t.Idle = "Idle"; t.Attack = "Attack"; });
@@ -578,11 +588,13 @@ public static class Scenes
 		GameObject steps = Obj("StepSound");
 		Add<SoundByStep>(steps, s =>
 		{
-			s.PlayHere = Add<AudioSource>(steps); s.DefaultClip = Clip("LoopDefault", 2);
+			s.PlayHere = Add<AudioSource>(steps, a => a.loop = true); s.DefaultClip = Clip("LoopDefault", 2);
 			s.SoundStep = new[] { new SoundStep { Name = "Grass", Textures = new[] { GrassTexture }, Audio = Clip("LoopGrass", 2) }, new SoundStep { Name = "Sand", Textures = new[] { SandTexture }, Audio = Clip("LoopSand", 2) } };
 		});
 		Add<UniEffects>(Obj("Rain"));
-		Add<Wait>(Obj("WelcomeHint", null), w => w.Timer = 5);
+		GameObject hint = Obj("WelcomeHint");
+		Add<Text>(hint, t => t.text = "Welcome: wood, stone, weapons and lights lie behind you");
+		Add<Wait>(hint, w => w.Timer = 5);
 		Add<ToZero>(Obj("Origin", null, 7, 7, 7));
 		Add<ItemPoser>(Obj("ItemPoser"));
 		Add<SunShafts>(Obj("Sun", null, 0, 100, 0));
