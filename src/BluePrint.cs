@@ -48,13 +48,17 @@ public class BluePrint : MonoBehaviour {
 	
 		// Starts far so nothing is shown before AutoUpdate measures the real distance.
 		curDistance = 1000f;
-		myPlayer = GameObject.FindWithTag("Player").transform;
-	
-		inv = myPlayer.GetComponent<Inventory3D>();
-		mobile = inv.GetComponent<Mobile>();
 	}
 
 	void Update(){
+		// In a network game the player spawns after this Start, so it is looked up once it exists.
+		if(!myPlayer){
+			if(!Virtual.Player)
+				return;
+			myPlayer = Virtual.Player.transform;
+			inv = myPlayer.GetComponent<Inventory3D>();
+			mobile = inv.GetComponent<Mobile>();
+		}
 		
 		// The use prompt needs at least one unit of any of the four materials.
 		if(curDistance < MaxDistance)

@@ -78,6 +78,7 @@ public class Building : MonoBehaviour {
 			}
 			if(!CurBuild.TryCollision.Collised && mobile.Ekey){ // spawn object on the place
 				Virtual.Instantiate(CurBuild.SpawnObject, CurBuild.SpawnPos.position, CurBuild.SpawnPos.rotation, Where.OnServer);
+				mobile.Ekey = false;
 				
 				StopBuilding();
 			}

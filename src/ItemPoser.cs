@@ -29,6 +29,11 @@ public class ItemPoser : MonoBehaviour {
         {
             if (!Player)
             {
+                // In a network game the player spawns after this Start.
+                while (!Virtual.Player)
+                {
+                    yield return wait;
+                }
                 Player = Virtual.Player.transform;
             }
             items = GameObject.FindGameObjectsWithTag("Item");

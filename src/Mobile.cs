@@ -2,9 +2,12 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The player's input hub. E, I, B and Z set their flags until a script clears them; T, Mouse0,
-/// Mouse1 and R hold theirs while pressed; F toggles Light and G toggles Get. Each Show call shows
-/// its button for the frame it is called in.
+/// The player's input hub. E, I, B and Z set their flags until a script clears them; E and Z count
+/// only while the Use or Sleep button is shown, and a press still pending when its button goes away
+/// is dropped. T, Mouse0, Mouse1 and R hold theirs while pressed; F toggles Light and G toggles Get.
+/// Each Show call shows its button for the frame it is called in, the Use button for UseShownFor
+/// seconds, which spans AllGetItem's scans 2 s apart. The weapon texts clear once
+/// ShowNawWeaponInfo is no longer called.
 /// </summary>
 public class Mobile : MonoBehaviour
 {
@@ -32,7 +35,9 @@ public class Mobile : MonoBehaviour
 	public Text WeaponName;
 	public Text WeaponInfo;
 
-	bool[] shown = new bool[8];
+	const float UseShownFor = 2.5f;
+	float[] shownUntil = new float[8];
+	bool infoShown;
 	NetworkView View;
 
 	void Start()
@@ -47,7 +52,7 @@ public class Mobile : MonoBehaviour
 
 	void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.E))
+		if (Input.GetKeyDown(KeyCode.E) && Showing(0))
 		{
 			Ekey = true;
 		}
@@ -59,7 +64,7 @@ public class Mobile : MonoBehaviour
 		{
 			Bkey = true;
 		}
-		if (Input.GetKeyDown(KeyCode.Z))
+		if (Input.GetKeyDown(KeyCode.Z) && Showing(4))
 		{
 			Sleep = true;
 		}
@@ -86,10 +91,22 @@ public class Mobile : MonoBehaviour
 		{
 			if (buttons[i])
 			{
-				buttons[i].SetActive(shown[i]);
+				buttons[i].SetActive(Showing(i));
 			}
-			shown[i] = false;
 		}
+		Ekey = Ekey && Showing(0);
+		Sleep = Sleep && Showing(4);
+		if (!infoShown)
+		{
+			WeaponName.text = string.Empty;
+			WeaponInfo.text = string.Empty;
+		}
+		infoShown = false;
+	}
+
+	bool Showing(int button)
+	{
+		return shownUntil[button] >= Time.time;
 	}
 
 	GameObject[] Buttons()
@@ -99,7 +116,7 @@ public class Mobile : MonoBehaviour
 
 	void Show(int button)
 	{
-		shown[button] = true;
+		shownUntil[button] = Time.time + (button == 0 ? UseShownFor : 0);
 		GameObject shownButton = Buttons()[button];
 		if (shownButton)
 		{
@@ -120,5 +137,6 @@ public class Mobile : MonoBehaviour
 	{
 		WeaponName.text = name;
 		WeaponInfo.text = info;
+		infoShown = true;
 	}
 }

@@ -15,6 +15,11 @@ public class MouseLook : MonoBehaviour
 	void Start()
 	{
 		settings = GameObject.FindWithTag("GameManager").GetComponent<SettingsManager>();
+		// Only the owner's copy turns with the mouse.
+		if (Virtual.InNetwork() && !transform.root.GetComponent<NetworkView>().isMine)
+		{
+			enabled = false;
+		}
 	}
 
 	void Update()

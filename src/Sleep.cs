@@ -20,8 +20,8 @@ public class Sleep : MonoBehaviour
 	{
 		this.Save = GameObject.FindWithTag ("System").GetComponent<SaveLoad> ();
 		this.curDist = float.PositiveInfinity;
-		// Distance is measured only to the first object tagged Player.
-		this.mobile = GameObject.FindWithTag ("Player").GetComponent<Mobile> ();
+		// Distance is measured to this peer's own player.
+		this.mobile = Virtual.Player.GetComponent<Mobile> ();
 		this.pos = this.BP.Render.bounds.center;
 		this.player = this.mobile.transform;
 		this.MaxDist = this.BP.MaxDistance;

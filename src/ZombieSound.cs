@@ -60,7 +60,8 @@ public class ZombieSound : MonoBehaviour {
         }
         else {
             // The first mob closer than dst (squared 10000, i.e. 100 units) is taken, not
-            // necessarily the closest one.
+            // necessarily the closest one; with none that close the sound fades out.
+            Nearest = dst;
             foreach (Transform mob in Spawn.mobs)
             {
                 if (mob)

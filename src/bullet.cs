@@ -38,7 +38,7 @@ public class Bullet : MonoBehaviour
 
 	void Dead()
 	{
-
+		Virtual.Destroy(gameObject);
 	}
 
 

@@ -97,6 +97,9 @@ public class MobTests : Play
 		Assert.True(Until(() => sound.PlayHere.isPlaying, 2.1f));
 		Assert.Equal("Groan", sound.PlayHere.clip.name);
 		Assert.True(Until(() => sound.PlayHere.volume >= 1, 1.1f));
+		// Over 100 units from every mob, the groan fades out.
+		player.transform.position = spawner.mobs[0].position + new Vector3(85, 0, 85);
+		Assert.True(Until(() => !sound.PlayHere.isPlaying, 3.2f));
 		Transform[] first = spawner.mobs.ToArray();
 		player.transform.position = new Vector3(190, 0, 190);
 		Assert.True(Until(() => first.All(m => !m), 8.1f));

@@ -73,6 +73,10 @@ public class MultiplayerTests : Play
 		Assert.True(Virtual.Player.GetComponent<NetworkView>().isMine);
 		Assert.Equal(Network.player, Virtual.Player.GetComponent<NetworkView>().owner);
 		Assert.Equal("Ann connected", Find<Text>("ChatText").text);
+		// The scene's objects started before the player spawned: they find it once it exists.
+		Engine.Run(2.1f);
+		Assert.Empty(Errors);
+		Assert.True(Find<Sleep>("Bed").enabled);
 	}
 
 	[Fact]
@@ -239,7 +243,9 @@ public class SessionTests : Play
 		NetworkPlayer bob = Engine.ConnectClient();
 		var copy = (GameObject)Engine.InstantiateFor(bob, Scenes.P.Player, new Vector3(5, 0, 5), Quaternion.identity);
 		Engine.Receive(copy.GetComponent<NetworkView>(), "UpdateMovement", new Vector3(9, 0, 5), Quaternion.identity);
+		Engine.MoveMouse(0, 20);
 		Engine.Frame();
+		Assert.Equal(0, copy.transform.Find("Camera").localEulerAngles.x);
 		SkinnedMeshRenderer body = copy.GetComponentInChildren<SkinnedMeshRenderer>();
 		Assert.Equal("Skin", body.materials[0].mainTexture.name);
 		Assert.True(copy.transform.Find("Body/Hair").gameObject.activeSelf);

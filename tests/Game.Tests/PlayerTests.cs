@@ -47,11 +47,15 @@ public class PlayerTests : Play
 	{
 		GameObject player = NewGame();
 		GameObject wood = GameObject.Find("Wood");
+		Engine.Tap(KeyCode.E);
 		player.transform.position = new Vector3(0, 0, 4.5f);
 		Assert.True(Until(() => GameObject.Find("GetItemPanel"), 2.5f));
 		Assert.Equal("Wood", Find<Text>("ItemName").text);
 		Assert.Equal("WoodIcon", Find<Image>("ItemSlotImage").sprite.name);
 		Assert.True(Until(() => GameObject.Find("UseButton"), 2.5f));
+		// E pressed where nothing could be used did not stay pending.
+		Engine.Run(2.1f);
+		Assert.True(wood);
 
 		Engine.Tap(KeyCode.E);
 		Assert.True(Until(() => !wood, 2.5f));

@@ -18,10 +18,16 @@ public class SaveTests : Play
 		Engine.Frame();
 		shed.GetComponent<BluePrint>().howMuch = new[] { 2, 1, 0, 0 };
 		shed.GetComponent<Storage>().WoodIn = 3;
-		player.transform.position = new Vector3(-8, 0, 5);
-		Assert.True(Until(() => GameObject.Find("SleepButton"), 1));
+		// Z pressed where the sleep button is not shown does not stay pending.
+		player.transform.position = new Vector3(60, 0, 60);
+		Assert.True(Until(() => !GameObject.Find("SleepButton"), 5.1f));
 		Engine.Tap(KeyCode.Z);
+		player.transform.position = new Vector3(-8, 0, 5);
+		Assert.True(Until(() => GameObject.Find("SleepButton"), 5.1f));
 		string file = Path.Combine(Application.persistentDataPath, "Save", "Save.KS");
+		Engine.Run(0.5f);
+		Assert.False(File.Exists(file));
+		Engine.Tap(KeyCode.Z);
 		Assert.True(Until(() => File.Exists(file), 0.1f));
 
 		Inv.LoadMenu();
@@ -105,12 +111,17 @@ public class BuildTests : Play
 		Engine.Run(1);
 		Engine.Release(KeyCode.T);
 		Assert.Equal(10, GameObject.Find("BedPreview").transform.Find("Position/Rotate").localEulerAngles.y, 0);
+		Inv.AddItem("Stone", 1);
 		Engine.Tap(KeyCode.E);
 		Engine.Frame();
 		GameObject bed = GameObject.FindGameObjectsWithTag("Build").Single();
 		Assert.Equal(new Vector3(0, 0, 0), bed.transform.position);
 		Assert.Equal(10, bed.transform.eulerAngles.y, 0);
 		Assert.False(GameObject.Find("BedPreview"));
+		// The E that placed it does not also feed it.
+		player.transform.position = new Vector3(0, 0, -2);
+		Engine.Run(0.5f);
+		Assert.Equal(new[] { 0, 0, 0, 0 }, bed.GetComponent<BluePrint>().howMuch);
 
 		player.transform.position = new Vector3(-11.6f, 0, 1);
 		book.Create();

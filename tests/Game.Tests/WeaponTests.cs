@@ -42,6 +42,7 @@ public class WeaponTests : Play
 		Engine.Run(0.5f);
 		Assert.Equal("Wood", Hands.TwoWeapon);
 		Assert.True(Holding("Wood"));
+		Assert.Equal(("", ""), (Find<Text>("WeaponName").text, Find<Text>("WeaponInfo").text));
 		Virtual.Player.SendMessage("NewWeapon", "Axe");
 		Engine.Run(0.5f);
 		Assert.Equal("Wood", Hands.TwoWeapon);
@@ -150,6 +151,16 @@ public class WeaponTests : Play
 		Assert.True(pushed.velocity.z < 0);
 		Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "HitDefault(Clone)");
 		Assert.Equal(75, hurt.health);
+
+		// A shot that hits nothing is gone 5 s later.
+		Engine.MoveMouse(0, 40);
+		Engine.Run(0.5f);
+		Engine.Tap(KeyCode.Mouse0);
+		Engine.Run(5);
+		Assert.Single(Object.FindObjectsOfType<Bullet>());
+		Engine.Run(0.4f);
+		Assert.Empty(Object.FindObjectsOfType<Bullet>());
+		Engine.MoveMouse(0, -40);
 
 		var near = new GameObject("Near");
 		near.AddComponent<BoxCollider>();
