@@ -56,7 +56,8 @@ public static class Program
 				Wait(Number(words[1]));
 				break;
 			case "click":
-				Click(words[1], words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
+				string arg = words.Length > 3 ? string.Join(" ", words.Skip(3)) : null;
+				Click(words[1], words[2], arg == "\"\"" ? "" : arg);
 				Frame();
 				break;
 			case "show":
@@ -72,6 +73,7 @@ public static class Program
 				Engine.AddHost(Virtual.NetworkManager.advancedSettings.gameName, words[1], words[4], int.Parse(words[2]), int.Parse(words[3]), password, down);
 				break;
 			case "client":
+				if (!Network.isServer) throw new ArgumentException("no game is hosted here");
 				NetworkPlayer peer = Engine.ConnectClient(int.Parse(words[3]));
 				var copy = (GameObject)Engine.InstantiateFor(peer, Scenes.P.Player, new Vector3(2, 0, 2), Quaternion.identity);
 				NetworkView view = clients[words[1]] = copy.GetComponent<NetworkView>();
@@ -81,7 +83,7 @@ public static class Program
 				Frame();
 				break;
 			case "move":
-				Engine.Receive(clients[words[1]], "UpdateMovement", new Vector3(Number(words[2]), 0, Number(words[3])), Quaternion.identity);
+				Engine.Receive(clients.GetValueOrDefault(words[1]) ?? throw new ArgumentException("no client " + words[1]), "UpdateMovement", new Vector3(Number(words[2]), 0, Number(words[3])), Quaternion.identity);
 				Frame();
 				break;
 			case "sent":

@@ -592,9 +592,9 @@ public static class Scenes
 			s.SoundStep = new[] { new SoundStep { Name = "Grass", Textures = new[] { GrassTexture }, Audio = Clip("LoopGrass", 2) }, new SoundStep { Name = "Sand", Textures = new[] { SandTexture }, Audio = Clip("LoopSand", 2) } };
 		});
 		Add<UniEffects>(Obj("Rain"));
-		GameObject hint = Obj("WelcomeHint");
-		Add<Text>(hint, t => t.text = "Welcome: wood, stone, weapons and lights lie behind you");
-		Add<Wait>(hint, w => w.Timer = 5);
+		Translator hint = Words("WelcomeHint", null, "Welcome: wood, stone, weapons and lights lie behind you", "Добро пожаловать: дерево, камень, оружие и фонари лежат позади вас", "欢迎：木头、石头、武器和灯就在你身后");
+		hint.GetComponent<Text>().text = hint.Text[0];
+		Add<Wait>(hint.gameObject, w => w.Timer = 5);
 		Add<ToZero>(Obj("Origin", null, 7, 7, 7));
 		Add<ItemPoser>(Obj("ItemPoser"));
 		Add<SunShafts>(Obj("Sun", null, 0, 100, 0));

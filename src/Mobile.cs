@@ -3,8 +3,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The player's input hub. E, I, B and Z set their flags until a script clears them; E and Z count
-/// only while the Use or Sleep button is shown, and a press still pending when its button goes away
-/// is dropped. T, Mouse0, Mouse1 and R hold theirs while pressed; F toggles Light and G toggles Get.
+/// only while the Use or Sleep button is on screen, whatever order the objects update in, and a
+/// press still pending when its button goes away is dropped. T, Mouse0, Mouse1 and R hold theirs while pressed; F toggles Light and G toggles Get.
 /// Each Show call shows its button for the frame it is called in, the Use button for UseShownFor
 /// seconds, which spans AllGetItem's scans 2 s apart. The weapon texts clear once
 /// ShowNawWeaponInfo is no longer called.
@@ -37,6 +37,7 @@ public class Mobile : MonoBehaviour
 
 	const float UseShownFor = 2.5f;
 	float[] shownUntil = new float[8];
+	bool[] onScreen = new bool[8];
 	bool infoShown;
 	NetworkView View;
 
@@ -52,7 +53,7 @@ public class Mobile : MonoBehaviour
 
 	void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.E) && Showing(0))
+		if (Input.GetKeyDown(KeyCode.E) && (onScreen[0] || Showing(0)))
 		{
 			Ekey = true;
 		}
@@ -64,7 +65,7 @@ public class Mobile : MonoBehaviour
 		{
 			Bkey = true;
 		}
-		if (Input.GetKeyDown(KeyCode.Z) && Showing(4))
+		if (Input.GetKeyDown(KeyCode.Z) && (onScreen[4] || Showing(4)))
 		{
 			Sleep = true;
 		}
@@ -89,9 +90,10 @@ public class Mobile : MonoBehaviour
 		GameObject[] buttons = Buttons();
 		for (int i = 0; i < buttons.Length; i++)
 		{
+			onScreen[i] = Showing(i);
 			if (buttons[i])
 			{
-				buttons[i].SetActive(Showing(i));
+				buttons[i].SetActive(onScreen[i]);
 			}
 		}
 		Ekey = Ekey && Showing(0);

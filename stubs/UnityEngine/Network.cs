@@ -65,9 +65,11 @@ namespace UnityEngine
 		static int lastId;
 		int id;
 		internal NetworkPlayer ownerPlayer;
+		internal bool othersCopy;
 		public NetworkViewID viewID { get { if (id == 0) id = ++lastId; return new NetworkViewID { id = id }; } set => id = value.id; }
 		public NetworkPlayer owner => ownerPlayer;
-		public bool isMine => !Virtual() || ownerPlayer == Network.player;
+		/// <summary>Out of a session every view is this peer's, except a copy that another player owned.</summary>
+		public bool isMine => Virtual() ? ownerPlayer == Network.player : !othersCopy;
 		static bool Virtual() => Network.isServer || Network.isClient;
 
 		public static NetworkView Find(NetworkViewID viewID) => Object.FindObjectsOfType<NetworkView>().FirstOrDefault(v => v.viewID == viewID);
@@ -104,7 +106,7 @@ namespace UnityEngine
 	{
 		static bool server, client;
 		static int maxConnections, listenPort, nextPlayer = 1, connectFrame;
-		static HostData connecting;
+		static HostData connecting, joined;
 		static string connectingPassword;
 		internal static readonly List<NetworkPlayer> clients = new List<NetworkPlayer>();
 		internal static readonly List<SentRPC> Sent = new List<SentRPC>();
@@ -186,17 +188,19 @@ namespace UnityEngine
 				{
 					client = true;
 					player = new NetworkPlayer { id = nextPlayer++ };
-					host.connectedPlayers++;
+					(joined = host).connectedPlayers++;
 					Engine.Broadcast("OnConnectedToServer");
 				}
 			}
 			MasterServer.Deliver();
 		}
 
-		/// <summary>Ends the session; a game this peer listed leaves the master server with it.</summary>
+		/// <summary>Ends the session; a game this peer listed leaves the master server with it, and one it joined counts one player fewer.</summary>
 		internal static void Reset()
 		{
 			MasterServer.Unregister();
+			if (joined != null) joined.connectedPlayers--;
+			joined = null;
 			server = client = false;
 			connecting = null;
 			clients.Clear(); Buffered.Clear();
@@ -287,6 +291,7 @@ namespace UnityEngine
 			{
 				v.viewID = new NetworkViewID();
 				v.ownerPlayer = owner;
+				v.othersCopy = owner != Network.player;
 			}
 			if (root.activeInHierarchy) AwakeTree(root);
 			return copy;

@@ -162,6 +162,8 @@ public class MultiplayerTests : Play
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.True(Virtual.Player.GetComponent<NetworkView>().isMine);
 		Assert.Contains("Server Joined", Engine.Log);
+		Inv.LoadMenu();
+		Assert.Equal(1, camp.connectedPlayers);
 	}
 }
 
@@ -210,10 +212,13 @@ public class SessionTests : Play
 	public void LeavingTheGameEndsTheSessionAndTheNewMenuManagerReplacesTheOld()
 	{
 		Host();
+		Join(Engine.ConnectClient(), "Bob", 9);
+		Engine.Frame();
 		NetworkManager old = Manager;
 		Inv.LoadMenu();
 		Assert.False(Network.isServer);
 		Assert.True(Until(() => Application.loadedLevelName == "Menu", 1));
+		Assert.Empty(Errors);
 		Engine.Frame();
 		Assert.False(old);
 		Assert.NotSame(old, Manager);

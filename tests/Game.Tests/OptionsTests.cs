@@ -25,6 +25,7 @@ public class OptionsTests : Play
 		Assert.True(Until(() => Virtual.Player));
 		Engine.Frame();
 		Assert.Equal("Взять", Find<Text>("StorageMode").text);
+		Assert.True(Until(() => Find<Text>("WelcomeHint").text.StartsWith("Добро пожаловать"), 1.1f));
 		Engine.Tap(KeyCode.G);
 		Engine.Frame();
 		Assert.Equal("Положить", Find<Text>("StorageMode").text);

@@ -15,14 +15,17 @@ public class SaveTests : Play
 		Health hp = player.GetComponent<Health>();
 		hp.health = 40; hp.fracture = true;
 		var shed = (GameObject)Object.Instantiate(Scenes.P.Storage, new Vector3(20, 0, 20), Quaternion.Euler(0, 90, 0));
+		// A bed built after the player, far from the scene's bed, updates after the player's Mobile.
+		var bed = (GameObject)Object.Instantiate(Scenes.P.Bed, new Vector3(70, 0, 70), Quaternion.identity);
 		Engine.Frame();
 		shed.GetComponent<BluePrint>().howMuch = new[] { 2, 1, 0, 0 };
 		shed.GetComponent<Storage>().WoodIn = 3;
+		bed.GetComponent<BluePrint>().howMuch = new[] { 1, 1, 0, 0 };
 		// Z pressed where the sleep button is not shown does not stay pending.
-		player.transform.position = new Vector3(60, 0, 60);
+		player.transform.position = new Vector3(-80, 0, -80);
 		Assert.True(Until(() => !GameObject.Find("SleepButton"), 5.1f));
 		Engine.Tap(KeyCode.Z);
-		player.transform.position = new Vector3(-8, 0, 5);
+		player.transform.position = new Vector3(68, 0, 70);
 		Assert.True(Until(() => GameObject.Find("SleepButton"), 5.1f));
 		string file = Path.Combine(Application.persistentDataPath, "Save", "Save.KS");
 		Engine.Run(0.5f);
@@ -36,13 +39,14 @@ public class SaveTests : Play
 		Menu.Continue();
 		Assert.True(Until(() => Application.loadedLevelName == "Game" && Virtual.Player));
 		Engine.Run(0.1f);
-		GameObject loaded = GameObject.FindGameObjectsWithTag("Build").Single();
+		Assert.Equal(2, GameObject.FindGameObjectsWithTag("Build").Length);
+		GameObject loaded = GameObject.FindGameObjectsWithTag("Build").Single(b => b.GetComponent<Storage>());
 		Assert.Equal(new Vector3(20, 0, 20), loaded.transform.position);
 		Assert.Equal(new[] { 2, 1, 0, 0 }, loaded.GetComponent<BluePrint>().howMuch);
 		Assert.Equal(3, loaded.GetComponent<Storage>().WoodIn);
 		Assert.Equal(2, Inv.CountItem("Apple"));
 		Assert.Equal((40f, true), (Virtual.Player.GetComponent<Health>().health, Virtual.Player.GetComponent<Health>().fracture));
-		Assert.Equal(new Vector3(-8, 0, 5), Virtual.Player.transform.position);
+		Assert.Equal(new Vector3(68, 0, 70), Virtual.Player.transform.position);
 
 		Inv.LoadMenu();
 		ToMenu();
@@ -50,7 +54,7 @@ public class SaveTests : Play
 		Menu.Continue();
 		Assert.True(Until(() => Application.loadedLevelName == "Game" && Virtual.Player));
 		Engine.Run(0.1f);
-		Assert.Single(GameObject.FindGameObjectsWithTag("Build"));
+		Assert.Equal(2, GameObject.FindGameObjectsWithTag("Build").Length);
 		Assert.Equal((0, 100f), (Inv.CountItem("Apple"), Virtual.Player.GetComponent<Health>().health));
 	}
 
