@@ -4,7 +4,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The player's input hub. E, I, B and Z set their flags until a script clears them; E and Z count
 /// only while the Use or Sleep button is on screen, whatever order the objects update in, and a
-/// press still pending when its button goes away is dropped. T, Mouse0, Mouse1 and R hold theirs while pressed; F toggles Light and G toggles Get.
+/// press still pending when its button goes away is dropped. T, Mouse0, Mouse1 and R hold theirs
+/// while pressed; F toggles Light and G toggles Get.
 /// Each Show call shows its button for the frame it is called in, the Use button for UseShownFor
 /// seconds, which spans AllGetItem's scans 2 s apart. The weapon texts clear once
 /// ShowNawWeaponInfo is no longer called.
