@@ -14,6 +14,7 @@ public static class Program
 {
 	static readonly Dictionary<Component, string> shown = new Dictionary<Component, string>();
 	static readonly Dictionary<string, NetworkView> clients = new Dictionary<string, NetworkView>();
+	static readonly Dictionary<string, HostData> games = new Dictionary<string, HostData>();
 	static int scene = -1, sentRead;
 
 	public static void Main()
@@ -70,7 +71,13 @@ public static class Program
 			case "game":
 				bool down = words[^1] == "down";
 				string password = words.Length > (down ? 6 : 5) ? words[5] : "";
-				Engine.AddHost(Virtual.NetworkManager.advancedSettings.gameName, words[1], words[4], int.Parse(words[2]), int.Parse(words[3]), password, down);
+				games[words[1]] = Engine.AddHost(Virtual.NetworkManager.advancedSettings.gameName, words[1], words[4], int.Parse(words[2]), int.Parse(words[3]), password, down);
+				break;
+			case "end":
+				Engine.RemoveHost(games.GetValueOrDefault(words[1]) ?? throw new ArgumentException("no game " + words[1]));
+				break;
+			case "port":
+				Engine.UsePort(int.Parse(words[1]));
 				break;
 			case "client":
 				if (!Network.isServer) throw new ArgumentException("no game is hosted here");

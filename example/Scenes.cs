@@ -414,7 +414,7 @@ public static class Scenes
 			axe.layer = IgnoreRaycast;
 			Box(axe, 0.2f, 0.2f, 0.2f, 0, true);
 			Add<Rigidbody>(axe, r => r.isKinematic = true);
-			a.FireDistance = 6; a.Force = 1; a.renders = new Renderer[] { Model("Blade", axe.transform) }; a.Blood = new Texture[] { Tex("Clean"), Tex("Bloody1"), Tex("Bloody2") };
+			a.FireDistance = 6; a.Force = 1; a.dmg = 50; a.renders = new Renderer[] { Model("Blade", axe.transform) }; a.Blood = new Texture[] { Tex("Clean"), Tex("Bloody1"), Tex("Bloody2") };
 			a.Mask = ~(1 << IgnoreRaycast); a.RC = rc; a.CanWood = true; a.WeaponName = "Axe"; a.AS = Add<AudioSource>(axe);
 			a.Sounds = new[] { "Untagged", "MainTerrain", "Tree", "Enemy", "Player" }.Select(s => new SoundBase { Tag = s, Audio = new[] { Clip("Hit" + s, 0.2f) } }).ToArray();
 		});

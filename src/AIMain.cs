@@ -71,9 +71,9 @@ public class AIMain : MonoBehaviour {
 		if((View.isMine && InNetwork) || !InNetwork)
 		{
 			Health = Health * 150;
-			MaxGo *= MaxGo* MaxGo;
+			MaxGo *= MaxGo;
 			Agr *= Agr;
-			StopDistance *= StopDistance*StopDistance;
+			StopDistance *= StopDistance;
 			myTransform = this.transform;
 			agent = GetComponent<NavMeshAgent>();
 			if(!InNetwork)
@@ -146,6 +146,9 @@ public class AIMain : MonoBehaviour {
 				Transform LastEnemy = null;
 				foreach(GameObject GO in MyEnemys)
 				{
+					// A player who left since the last rescan is skipped.
+					if(!GO)
+						continue;
 					Transform NextEnemy = GO.transform;
 					myFN = (NextEnemy.position - myTransform.position).sqrMagnitude;
 					if(myFN < CurFN)
@@ -196,7 +199,7 @@ public class AIMain : MonoBehaviour {
 					lastStop = stops;
 				}
 				Model.localPosition = new Vector3(0,0,0);
-				Model.localRotation = new Quaternion(0,0,0,0);
+				Model.localRotation = Quaternion.identity;
 				time = Time.timeSinceLevelLoad;
 				if(AiState == AIState.Patrol)
 				{
@@ -211,7 +214,7 @@ public class AIMain : MonoBehaviour {
 							lastWayPoint = 0;
 						}
 						stops = true;
-						speed -= Time.fixedDeltaTime;
+						speed -= Time.deltaTime;
 						if(speed < 0)
 						{
 							speed = 0;
@@ -222,14 +225,14 @@ public class AIMain : MonoBehaviour {
 						}
 						else
 						{
-							View.RPC("AnimSpeed",RPCMode.AllBuffered,speed,true);
+							View.RPC("AnimSpeed",RPCMode.All,speed,true);
 						}
 						nawWait = time + WaypointWait;
 						
 					}
 					else if(nawWait < time)
 					{
-						speed += Time.fixedDeltaTime;
+						speed += Time.deltaTime;
 						if(speed > 1)
 						{
 							speed = 1;
@@ -241,13 +244,13 @@ public class AIMain : MonoBehaviour {
 						}
 						else
 						{
-							View.RPC("AnimSpeed",RPCMode.AllBuffered,speed,true);
+							View.RPC("AnimSpeed",RPCMode.All,speed,true);
 						}
 						
 					}
 					else
 					{
-						speed -= Time.fixedDeltaTime;
+						speed -= Time.deltaTime;
 						if(speed < 0)
 						{
 							speed = 0;
@@ -258,7 +261,7 @@ public class AIMain : MonoBehaviour {
 						}
 						else
 						{
-							View.RPC("AnimSpeed",RPCMode.AllBuffered,speed,true);
+							View.RPC("AnimSpeed",RPCMode.All,speed,true);
 						}
 					}
 				}
@@ -283,7 +286,7 @@ public class AIMain : MonoBehaviour {
 						}
 						else
 						{
-							speed -= Time.fixedDeltaTime;
+							speed -= Time.deltaTime;
 							if(speed < 0)
 							{
 								speed = 0;
@@ -294,7 +297,7 @@ public class AIMain : MonoBehaviour {
 							}
 							else
 							{
-								View.RPC("AnimSpeed",RPCMode.AllBuffered,speed,true);
+								View.RPC("AnimSpeed",RPCMode.All,speed,true);
 								
 							}
 							stops = true;
@@ -303,7 +306,7 @@ public class AIMain : MonoBehaviour {
 					else
 					{
 						agent.destination = enemyPos;
-						speed += Time.fixedDeltaTime;
+						speed += Time.deltaTime;
 						if(speed > 1)
 						{
 							speed = 1;
@@ -314,7 +317,7 @@ public class AIMain : MonoBehaviour {
 						}
 						else
 						{
-							View.RPC("AnimSpeed",RPCMode.AllBuffered,speed,true);
+							View.RPC("AnimSpeed",RPCMode.All,speed,true);
 						}
 					}
 				}
@@ -352,7 +355,7 @@ public class AIMain : MonoBehaviour {
 			}
 			else
 			{
-				View.RPC("AnimSpeed",RPCMode.AllBuffered,0,false);
+				View.RPC("AnimSpeed",RPCMode.AllBuffered,0f,false);
 			}
 			if(!InNetwork)
 			{
@@ -370,6 +373,7 @@ public class AIMain : MonoBehaviour {
 			if((View.isMine && InNetwork) || !InNetwork)
 			{
 				Invoke("DestroyMe",10);
+				agent.Stop();
 			}
 			Dead = true;
 		}
@@ -408,7 +412,7 @@ public class AIMain : MonoBehaviour {
 			}
 			else
 			{
-				View.RPC("SetMelee",RPCMode.AllBuffered,true);
+				View.RPC("SetMelee",RPCMode.All,true);
 			}
 			if(!InNetwork)
 			{
@@ -416,7 +420,7 @@ public class AIMain : MonoBehaviour {
 			}
 			else
 			{
-				curEnemy.GetComponent<NetworkView>().RPC(DamageName,RPCMode.AllBuffered,DMG);
+				curEnemy.GetComponent<NetworkView>().RPC(DamageName,RPCMode.All,DMG);
 			}
 			yield return new WaitForFixedUpdate();
 			if(!InNetwork)
@@ -425,7 +429,7 @@ public class AIMain : MonoBehaviour {
 			}
 			else
 			{
-				View.RPC("SetMelee",RPCMode.AllBuffered,false);
+				View.RPC("SetMelee",RPCMode.All,false);
 			}
 		}
 	}

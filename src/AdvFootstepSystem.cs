@@ -124,13 +124,11 @@ public class AdvFootstepSystem : MonoBehaviour {
         // calculate player speed
         float distTraveled = (playerLastPos - transform.position).magnitude;
 
-        // Here the threshold is applied to per-frame distance, so very slow movement reads as
-        // standing still.
-        if(distTraveled > minVelocity){
-            // This is squared distance per second, not speed. Moving 0.1 units in a 0.02 s frame
-            // gives 0.01 / 0.02 = 0.5. The stride bands, minVelocity in CheckFoot and the loudness
-            // scale are all compared against this value.
-            curVelocity = (playerLastPos - transform.position).sqrMagnitude / Time.deltaTime;
+        // The threshold is applied to the speed, so the same movement counts at any frame rate.
+        if(distTraveled / Time.deltaTime > minVelocity){
+            // Speed in units per second: moving 0.1 units in a 0.02 s frame gives 5. The stride
+            // bands, minVelocity in CheckFoot and the loudness scale are all compared against it.
+            curVelocity = distTraveled / Time.deltaTime;
         }
         else{
             curVelocity = 0;
@@ -182,12 +180,11 @@ public class AdvFootstepSystem : MonoBehaviour {
         if(mapStrideToTextureGroups.Length > 0){
             int index = 1;
 
-            // Stops at the first entry whose band (previous max, own max] holds curVelocity, then
-            // uses the entry below it. With maxes 1, 3, 6 and a value of 2, entry 0 is chosen.
-            // With no match the loop runs out and the last entry is used, and with a single entry
-            // it is always entry 0.
+            // Stops at the first entry whose max holds curVelocity. With maxes 1, 3, 6 and a value
+            // of 2, entry 1 is chosen. Faster than every max, the loop runs out and the last entry
+            // is used, and with a single entry it is always entry 0.
             for(; index < mapStrideToTextureGroups.Length; index++){
-                if(mapStrideToTextureGroups[index - 1].maxStrideSpeed < curVelocity && curVelocity <= mapStrideToTextureGroups[index].maxStrideSpeed){
+                if(curVelocity <= mapStrideToTextureGroups[index - 1].maxStrideSpeed){
                     break;
                 }
             }
@@ -334,11 +331,11 @@ public class AdvFootstepSystem : MonoBehaviour {
     bool PlayStepSound(ref FootStepSoundController footSoundController, int strideIndex, int i, int zDir){
         bool playedSound = false;
 
-        // Any fallback uses defaultMoveClips, even for a jump or landing. defaultJumpClip and
-        // defaultLandClip are not read here.
+        // A fallback jump or landing uses defaultJumpClip or defaultLandClip when one is set, and
+        // defaultMoveClips otherwise.
         if(strideIndex < 0 || i == mapStrideToTextureGroups[strideIndex].textureGroups.Length || (mapStrideToTextureGroups[strideIndex].textureGroups[i].moveClips.Length == 0)){
             // use default sounds
-            playedSound = PickAndPlay(defaultMoveClips, footSoundController);
+            playedSound = PickAndPlay(zDir > 0 && defaultJumpClip ? new[] { defaultJumpClip } : zDir < 0 && defaultLandClip ? new[] { defaultLandClip } : defaultMoveClips, footSoundController);
         }
         else if(zDir == 0){
             playedSound = PickAndPlay(mapStrideToTextureGroups[strideIndex].textureGroups[i].moveClips, footSoundController);

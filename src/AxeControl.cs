@@ -44,7 +44,6 @@ public class AxeControl : MonoBehaviour {
 	{
 		// 5 differs from the starting curBlood of 0, so the first Update applies Blood[0].
 		wasB = 5;
-		dmg = 50;
 		animHere = GetComponent<Animation>();
 		if( ! cameraCast )
 			cameraCast = Camera.main.transform;
@@ -131,7 +130,7 @@ public class AxeControl : MonoBehaviour {
 			Vector3 contact = hit.point;
 			Quaternion rotation = Quaternion.FromToRotation( Vector3.up, hit.normal );
 			if( hit.rigidbody )
-				hit.rigidbody.AddForceAtPosition( contact*Force, hit.point );
+				hit.rigidbody.AddForceAtPosition( cameraCast.forward*Force, hit.point );
 
 			
 			
@@ -168,8 +167,8 @@ public class AxeControl : MonoBehaviour {
 				GameObject dirtHole = Virtual.Instantiate(HitGameObject.Dirt, contact, rotation, Where.OnServer, hit.transform) as GameObject;
 			}
 
-			// Players take damage locally or through a buffered RPC, and each hit raises the blood
-			// stage by one.
+			// Players take damage locally or through an unbuffered RPC, and each hit raises the
+			// blood stage by one.
 			if( hit.transform.CompareTag( "Player" )) {
 				if(!Virtual.InNetwork ())
 				{
@@ -178,7 +177,7 @@ public class AxeControl : MonoBehaviour {
                 }
 				else if( hit.collider.GetComponent<NetworkView>() )
 				{
-					hit.collider.GetComponent<NetworkView>().RPC( "ApplyDamage", RPCMode.AllBuffered, dmg );
+					hit.collider.GetComponent<NetworkView>().RPC( "ApplyDamage", RPCMode.All, dmg );
 
                 }
                 

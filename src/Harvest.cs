@@ -20,7 +20,7 @@ public class Harvest : MonoBehaviour
 		private RaycastHit hit;
 		string lastTerrain;
 		public Thread FindTree;
-		static bool Counted;
+		static volatile bool Counted;
 		static float Distance;
 		static Vector3 treePos;
 		int cnt;
@@ -32,11 +32,10 @@ public class Harvest : MonoBehaviour
     void Start()
     {
         terrain = GameObject.FindWithTag("MainTerrain").GetComponent<Terrain>();
-		// Checks the inspector-set View before it is replaced with this object's own NetworkView,
-		// so non-owners are disabled.
+		// View is this object's own NetworkView, so non-owners are disabled.
+	    View = GetComponent<NetworkView>();
 		if(!View.isMine)
 		    enabled = false;
-	    View = GetComponent<NetworkView>();
 
 		// A zero or negative reach falls back to 6 units.
 		if (harvestTreeDistance <= 0) {
@@ -111,7 +110,7 @@ public class Harvest : MonoBehaviour
 		if (!Virtual.InNetwork())
 		    SendMessage("DeleteTree", Cnt);
 		else
-		    View.RPC("DeleteTree", RPCMode.AllBuffered, Cnt);
+		    DeleteTree(Cnt);
 		if(!Virtual.InNetwork())
 			SpawnOnS(IDX, treePos);
 		else
@@ -131,8 +130,8 @@ public class Harvest : MonoBehaviour
 		[RPC]
 		private void DeleteTree(int id)
 		{
-		// When networked, deletion goes out as a buffered RPC on the System object so every peer
-		// and late joiner removes the same instance.
+		// When networked, the harvesting peer alone sends the deletion as a buffered RPC on the
+		// System object, so every peer and late joiner removes the same instance once.
 		if(!Virtual.InNetwork())
 			GameObject.FindWithTag("System").GetComponent<SaveLoad>().DeleteTree(id);
 		else

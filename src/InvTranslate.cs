@@ -31,7 +31,7 @@ public class InvTranslate : MonoBehaviour {
 			{
 				last = i;
 				ChangeTheMode.text = Change[i];
-				CurMode.text = Modes[(int)inv.CurDo].TheMode[i];
+				CurMode.text = Modes[i].TheMode[(int)inv.CurDo];
 				break;
 			}
 		}

@@ -10,7 +10,7 @@ public class ItemPoser : MonoBehaviour {
 	public List<Vector3> Home;
     public float[] ItemsDist;
     public static float[] SItemsDist;
-    static bool End;
+    static volatile bool End;
     GameObject[] items;
 	GameObject[] home;
 	Transform Player;

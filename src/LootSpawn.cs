@@ -94,7 +94,7 @@ public class LootSpawn : MonoBehaviour
                     curLoot.SpawndedLoot.Add(Spawn);
                     SpawnPoints[spawn].SpawnedObject = Spawn;
                     curLoot.NextSpawn = Time.timeSinceLevelLoad + curLoot.SpawnDelay;
-                    last += Time.fixedDeltaTime;
+                    last = Time.fixedDeltaTime;
                 }
                 spawn++;
                 if (spawn == SpawnPoints.Length)
@@ -133,7 +133,8 @@ public class LootSpawn : MonoBehaviour
 
         foreach(GameObject go in Players)
         {
-            if ((spawnPoint.position - go.transform.position).sqrMagnitude < (10000f))
+            // A player who left since the last rescan is skipped.
+            if (go && (spawnPoint.position - go.transform.position).sqrMagnitude < (10000f))
             {
                 find = true;
                 break;

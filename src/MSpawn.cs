@@ -25,9 +25,11 @@ public class MSpawn : MonoBehaviour
 		// Squared here so it can be compared with sqrMagnitude; 150 becomes 22500.
 		this.MaxDistanceToPlayer *= this.MaxDistanceToPlayer;
 		this.View = base.GetComponent<NetworkView> ();
-		// In a network session only the owner spawns; in single player it always runs.
+		// In a network session only the owner spawns; in single player it always runs. A disabled
+		// component still runs Invoke, so nothing is started here on the other peers.
 		if (!this.View.isMine && this.InNetwork) {
 			this.enabled = false;
+			return;
 		}
 		// Players are scanned before AutoUpdate because AutoUpdate reads the Players array.
 		this.RescanPlayers ();
@@ -46,8 +48,9 @@ public class MSpawn : MonoBehaviour
 					GameObject[] players = this.Players;
 					for (int j = 0; j < players.Length; j++) {
 						GameObject gameObject = players [j];
-						// The fixed 22500 is 150 squared; it does not follow MaxDistanceToPlayer.
-						if ((gameObject.transform.position - current.position).sqrMagnitude < 22500f) {
+						// The fixed 22500 is 150 squared; it does not follow MaxDistanceToPlayer. A
+						// player who left since the last rescan is skipped.
+						if (gameObject && (gameObject.transform.position - current.position).sqrMagnitude < 22500f) {
 							flag = true;
 							break;
 						}

@@ -23,9 +23,11 @@ public class MultyControl : MonoBehaviour {
 	{
 		if(Network.isServer)
 		{
-			if(Network.connections.Length != LastConnections)
+			// Players are counted, not connections, so a player object that comes after its
+			// connection is still checked.
+			GameObject[] pls = GameObject.FindGameObjectsWithTag("Player");
+			if(pls.Length != LastConnections)
 			{
-				GameObject[] pls = GameObject.FindGameObjectsWithTag("Player");
 				foreach(GameObject pl in pls)
 				{
 					Inventory3D pli = pl.GetComponent<Inventory3D>();
@@ -35,7 +37,7 @@ public class MultyControl : MonoBehaviour {
 						Debug.Log("Disconnect " + pli.Name);
 					}
 				}
-				LastConnections = Network.connections.Length;
+				LastConnections = pls.Length;
 			}
 			Invoke("AutoUpdate",2);
 		}

@@ -16,6 +16,8 @@ public class NetworkManager : MonoBehaviour
     [SerializeField] public ServerSettings advancedSettings = new ServerSettings();
 
     private HostData[] hostList;
+    // The list the server buttons were built from; a button's number indexes this one.
+    private HostData[] buttonHosts;
 
     [SerializeField] private Transform[] spawnZones;
     [SerializeField] private GameObject playerObject;
@@ -128,13 +130,13 @@ public class NetworkManager : MonoBehaviour
     {
         // Checks run in this order and only the first failure is shown. The port must be 1 to
         // 65535.
-        if (advancedSettings.serverPort == string.Empty || int.Parse(advancedSettings.serverPort) <= 0 || int.Parse(advancedSettings.serverPort) > 65535)
+        if (!int.TryParse(advancedSettings.serverPort, out int port) || port <= 0 || port > 65535)
         {
             errorText.text = WrongPort.LastText;
         }
         else
 
-        if (advancedSettings.maxPlayers == string.Empty || int.Parse(advancedSettings.maxPlayers) <= 0)
+        if (!int.TryParse(advancedSettings.maxPlayers, out int max) || max <= 0)
         {
             errorText.text = WrongMaxPlayers.LastText;
         }
@@ -160,22 +162,29 @@ public class NetworkManager : MonoBehaviour
         {
             // maxPlayers includes the host, so one fewer connection is opened: "4" allows 3
             // clients. The version is sent as the host comment, and ServerButtonHandler parses it
-            // back.
+            // back. A server that fails to start shows the error and loads nothing.
+            NetworkConnectionError error = NetworkConnectionError.NoError;
             if (advancedSettings.password != string.Empty && advancedSettings.passwordProtected)
             {
                 //Require this password from clients who try to connect
                 Network.incomingPassword = advancedSettings.password;
                 //Initialize the Server
-                Network.InitializeServer(int.Parse(advancedSettings.maxPlayers) - 1, int.Parse(advancedSettings.serverPort), useNat);
+                error = Network.InitializeServer(int.Parse(advancedSettings.maxPlayers) - 1, int.Parse(advancedSettings.serverPort), useNat);
                 //Register the server at the Master server so other player know it exists.
                 MasterServer.RegisterHost(advancedSettings.gameName, advancedSettings.serverName, string.Empty + MultiplayerVersion);
             }
             else if (advancedSettings.password == string.Empty || !advancedSettings.passwordProtected)
             {
                 //Initialize the Server
-                Network.InitializeServer(int.Parse(advancedSettings.maxPlayers) - 1, int.Parse(advancedSettings.serverPort), useNat);
+                error = Network.InitializeServer(int.Parse(advancedSettings.maxPlayers) - 1, int.Parse(advancedSettings.serverPort), useNat);
                 //Register the server at the Master server so other player know it exists.
                 MasterServer.RegisterHost(advancedSettings.gameName, advancedSettings.serverName, string.Empty + MultiplayerVersion);
+            }
+
+            if (error != NetworkConnectionError.NoError)
+            {
+                errorText.text = ErrorTxt.LastText + " " + error;
+                return;
             }
 
             // The host loads the level straight away. Clients do this in OnConnectedToServer.
@@ -226,15 +235,15 @@ public class NetworkManager : MonoBehaviour
             if (advancedSettings.username != string.Empty)
             {
                 //check if password protected
-                if (hostList[serverNumber].passwordProtected)
+                if (buttonHosts[serverNumber].passwordProtected)
                 {
                     //Connect using a password, you should already know the servers ip & port.
-                    Network.Connect(hostList[serverNumber], advancedSettings.password);
+                    Network.Connect(buttonHosts[serverNumber], advancedSettings.password);
                 }
                 else
                 {
                     //Connect to the server using the information received from the masterserver.
-                    Network.Connect(hostList[serverNumber]);
+                    Network.Connect(buttonHosts[serverNumber]);
                 }
 
                 chatSys.username = advancedSettings.username;
@@ -377,6 +386,7 @@ public class NetworkManager : MonoBehaviour
         if (hostList != null)
         {
             DestroyCurrentButtons();
+            buttonHosts = hostList;
             for (int i = 0; i < hostList.Length; i++)
             {
                 var button = Instantiate(buttonPrefab);

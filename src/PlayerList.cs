@@ -54,8 +54,9 @@ public class PlayerList : MonoBehaviour
 		Vector2 vector = new Vector2 (0f, 0f);
 		this.KickButton.SetActive (false);
 		int i = 0;
-		// Rows are built from the Players array of the previous pass; the fresh scan only replaces
-		// it after the loop, so the rows lag one refresh behind.
+		// Rows are built from the fresh scan, so a row's index is its entry in Players until the
+		// next refresh.
+		this.Players = list.ToArray ();
 		while (i < this.Players.Length) {
 			temp = this.Players [i];
 			if (this.Server) {
@@ -83,7 +84,7 @@ public class PlayerList : MonoBehaviour
 		}
 		Vector2 sizeDelta = this.ChildHandle.rectTransform ().sizeDelta;
 		sizeDelta.y = (float)(68 * this.Players.Length);
-		this.Players = list.ToArray ();
+		this.ChildHandle.rectTransform ().sizeDelta = sizeDelta;
 		base.Invoke ("AutoUpdate", 3f);
 	}
 

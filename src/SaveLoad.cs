@@ -67,9 +67,11 @@ public class SaveLoad : MonoBehaviour
 
 	private void Update ()
 	{
-		// The folder is checked but the file is not; if Save.KS is missing, FileMode.Open throws.
-		if (this.Load && Directory.Exists (this.Folder + "/Save/")) {
-			FileStream fileStream = new FileStream (this.Folder + "/Save/Save.KS", FileMode.Open);
+		// Load is cleared before reading, so a save that cannot be read is tried once; the stream is
+		// closed even then.
+		if (this.Load && File.Exists (this.Folder + "/Save/Save.KS")) {
+			this.Load = false;
+			using FileStream fileStream = new FileStream (this.Folder + "/Save/Save.KS", FileMode.Open);
 			BinaryFormatter binaryFormatter = new BinaryFormatter ();
 			binaryFormatter.Binder = new SaveBinder ();
 			SaveType saveType = (SaveType)binaryFormatter.Deserialize (fileStream);
@@ -116,7 +118,6 @@ public class SaveLoad : MonoBehaviour
 					}
 				}
 			}
-			this.Load = false;
 		}
 		// Load is cleared on every frame, so a load request lasts for one frame only.
 		this.Load = false;
@@ -125,8 +126,8 @@ public class SaveLoad : MonoBehaviour
 			List<PlayerPre> list = new List<PlayerPre> (0);
 			List<SavedBuild> list2 = new List<SavedBuild> (0);
 			GameObject[] array = GameObject.FindGameObjectsWithTag ("Player");
-			// One PlayerPre is reused and cloned per player; Trans is shared by reference between
-			// the clones.
+			// One PlayerPre is reused and cloned per player; each player gets a new Trans because
+			// the clone is shallow.
 			PlayerPre playerPre2 = new PlayerPre ();
 			List<SaveItem> list3 = new List<SaveItem> (0);
 			for (int m = 0; m < array.Length; m++) {
@@ -146,6 +147,7 @@ public class SaveLoad : MonoBehaviour
 				// Clearing after ToArray keeps each player's items separate while the list is
 				// reused.
 				list3.Clear ();
+				playerPre2.Trans = new Trans ();
 				playerPre2.Trans.SetVector3 (gameObject3.transform.position);
 				playerPre2.Trans.SetQuaterion (gameObject3.transform.rotation);
 				playerPre2.PlayerName = component3.Name;

@@ -33,13 +33,13 @@ public class SaveTOPNG : MonoBehaviour
 			if (!Directory.Exists (Application.dataPath + "/Rendered/")) {
 				Directory.CreateDirectory (Application.dataPath + "/Rendered/");
 			}
+			string name = this.Name;
 			if (this.RandomID) {
-				// The random suffix is added to Name itself, so repeated shots grow the name, for
-				// example "shot" then "shot12" then "shot1240".
-				this.Name += UnityEngine.Random.Range (0, 255);
+				// Each shot gets its own random suffix, for example "shot12" then "shot240".
+				name += UnityEngine.Random.Range (0, 255);
 			}
-			File.WriteAllBytes (Application.dataPath + "/Rendered/" + this.Name + ".png", bytes);
-			Debug.Log (string.Empty + Application.dataPath + "/Rendered/" + this.Name + ".png");
+			File.WriteAllBytes (Application.dataPath + "/Rendered/" + name + ".png", bytes);
+			Debug.Log (string.Empty + Application.dataPath + "/Rendered/" + name + ".png");
 			this.screenshot = false;
 		}
 	}

@@ -24,10 +24,9 @@ public class Sleep : MonoBehaviour
 		this.mobile = Virtual.Player.GetComponent<Mobile> ();
 		this.pos = this.BP.Render.bounds.center;
 		this.player = this.mobile.transform;
+		// BluePrint.Start has already squared MaxDistance (this script is enabled only once the
+		// building is complete), so it is compared with the squared distance as it is.
 		this.MaxDist = this.BP.MaxDistance;
-		// MaxDist is cubed but then compared with a squared distance; with MaxDistance 4 the limit
-		// is 64, which means a radius of 8.
-		this.MaxDist = this.MaxDist * this.MaxDist * this.MaxDist;
 		base.StartCoroutine ("AutoUpdate");
 	}
 

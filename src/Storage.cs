@@ -10,7 +10,8 @@ public class Storage : MonoBehaviour
 	public int WoodIn;
 	public GameObject[] Woods = new GameObject[4];
 	bool AutoUpdating;
-	float curDist;
+	// Far until AutoUpdate measures it, so nothing is used from here before then.
+	float curDist = float.PositiveInfinity;
 	public float MaxDist;
 	public Renderer rend;
 	Vector3 Pos;
@@ -20,9 +21,13 @@ public class Storage : MonoBehaviour
 	void Start()
 	{
 		Pos = rend.bounds.center;
-		player = Virtual.Player.transform;
-		mobile = player.GetComponent<Mobile>();
-		inv = mobile.GetComponent<Inventory3D>();
+		// In a network game the player may spawn after this Start; Update looks it up then.
+		if (Virtual.Player)
+		{
+			player = Virtual.Player.transform;
+			mobile = player.GetComponent<Mobile>();
+			inv = mobile.GetComponent<Inventory3D>();
+		}
 		View = GetComponent<NetworkView>();
 	}
 
@@ -34,8 +39,10 @@ public class Storage : MonoBehaviour
 			mobile = player.GetComponent<Mobile>();
 			inv = mobile.GetComponent<Inventory3D>();
 		}
+		if (!mobile)
+			return;
 
-		if (See || curDist < MaxDist)
+		if (See && curDist < MaxDist)
 		{
 			mobile.ShowUse();
 		}

@@ -18,10 +18,9 @@ public class SyncPosition : MonoBehaviour
 	private void Start ()
 	{
 		this.View = base.GetComponent<NetworkView> ();
-		// Only the owner keeps Update running; on the other peers the component just receives
-		// RPCs.
+		// The owner sends from Update; on the other peers Update eases toward what the RPCs bring.
 		if (!this.View.isMine) {
-			this.enabled = false;
+			this.Enable = false;
 		} else {
 			this.Enable = true;
 		}
@@ -32,19 +31,19 @@ public class SyncPosition : MonoBehaviour
 	private void Update ()
 	{
 		if (this.Enable) {
-			// OthersBuffered keeps each call so players who join later have them replayed.
-			this.View.RPC ("SyncTPos", RPCMode.OthersBuffered, new object[]
+			// Only the latest position matters, so it is not buffered for players who join later.
+			this.View.RPC ("SyncTPos", RPCMode.Others, new object[]
 			{
 				this.myTransform.position
 			});
 			if (!this.startsync) {
-				// startsync is never true on the owner, so StartSync is also sent buffered on
-				// every frame.
+				// StartSync is sent buffered once, so players who join later start from it.
 				this.View.RPC ("StartSync", RPCMode.OthersBuffered, new object[]
 				{
 					this.myTransform.position,
 					this.myTransform.rotation
 				});
+				this.startsync = true;
 			}
 		} else if (this.startsync) {
 			// The lerp factor grows with the time since the last SyncTPos, so a late update closes

@@ -23,7 +23,7 @@ public class Trap : MonoBehaviour
             }
             else
             {
-                col.GetComponent<NetworkView>().RPC("ApplyDamage", RPCMode.AllBuffered, DMG);
+                col.GetComponent<NetworkView>().RPC("ApplyDamage", RPCMode.All, DMG);
             }
         }
     }

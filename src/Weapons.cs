@@ -25,6 +25,7 @@ public class Weapons : MonoBehaviour {
     public Inventory3D inv;
 
     private NetworkView View;
+    private bool ToWood;
     void Start () {
         cameraCast = Camera.main.transform;
         StartCoroutine("NewWeapon","Hands");
@@ -35,10 +36,13 @@ public class Weapons : MonoBehaviour {
         }
     }
     void Update(){
-        // Carrying wood forces a switch to the Wood item until TwoWeapon holds it.
-        if (inv.CountItem("Wood") > 0 && TwoWeapon != "Wood") {
+        // Carrying wood forces a switch to the Wood item until TwoWeapon holds it; the switch
+        // starts once, not on every frame of the lowering animation.
+        bool needWood = inv.CountItem("Wood") > 0 && TwoWeapon != "Wood";
+        if (needWood && !ToWood) {
             StartCoroutine("NewWeapon", "Wood");
         }
+        ToWood = needWood;
     }
    
 

@@ -48,6 +48,7 @@ public class ZombieSound : MonoBehaviour {
             else {
                 NawVolume = 0;
             }
+            PlayHere.volume = NawVolume;
         }
 	}
     void AutoUpdate(){

@@ -88,7 +88,7 @@ public class Bullet : MonoBehaviour
 
 
 
-						// Player hits deal dmg directly or through a buffered RPC and spawn a
+						// Player hits deal dmg directly or through an unbuffered RPC and spawn a
 						// random blood effect.
 						if( hit.transform.CompareTag( "Player" )) {
 							if(!Virtual.InNetwork ())
@@ -97,7 +97,7 @@ public class Bullet : MonoBehaviour
 							}
 							else 
 							{
-								hit.collider.GetComponent<NetworkView>().RPC( "ApplyDamage", RPCMode.AllBuffered, dmg );
+								hit.collider.GetComponent<NetworkView>().RPC( "ApplyDamage", RPCMode.All, dmg );
 							}
 							
 							Virtual.Instantiate ( HitGameObject.Blood[Random.Range(0,HitGameObject.Blood.Length)], contact, rotation, Where.OnServer, hit.transform );
@@ -137,7 +137,8 @@ public class Bullet : MonoBehaviour
 
     void OnCollisionEnter( Collision collision )
 	{	
-		if(Grenade)
+		// As with bullets, only the owner, or a game not in a network, explodes the grenade.
+		if(Grenade && (!Virtual.InNetwork() || View.isMine))
 		{
 	        // one makes sure the first collision starts the only explosion.
 	        if(!explosed && one)
@@ -188,7 +189,7 @@ public class Bullet : MonoBehaviour
             if(hit.GetComponent<NetworkView>() != null)
             {
                 // Every collider in range that has a NetworkView gets the flat dmg value.
-                hit.GetComponent<NetworkView>().RPC("ApplyDamage", RPCMode.AllBuffered, dmg);
+                hit.GetComponent<NetworkView>().RPC("ApplyDamage", RPCMode.All, dmg);
             }
         }
 		Network.Destroy(gameObject);

@@ -8,7 +8,7 @@ using System.Reflection;
 namespace UnityEngine
 {
 	public enum RPCMode { Server, Others, All, OthersBuffered, AllBuffered }
-	public enum NetworkConnectionError { NoError, ConnectionFailed, AlreadyConnectedToServer, InvalidPassword, TooManyConnectedPlayers }
+	public enum NetworkConnectionError { NoError, ConnectionFailed, AlreadyConnectedToServer, InvalidPassword, TooManyConnectedPlayers, CreateSocketOrThreadFailure }
 	public enum NetworkDisconnection { LostConnection, Disconnected }
 	public enum MasterServerEvent { RegistrationFailedGameName, RegistrationFailedGameType, RegistrationFailedNoServer, RegistrationSucceeded, HostListReceived }
 
@@ -112,6 +112,8 @@ namespace UnityEngine
 		internal static readonly List<SentRPC> Sent = new List<SentRPC>();
 		internal static readonly List<(NetworkView View, NetworkPlayer From, string Name, object[] Args)> Buffered = new List<(NetworkView, NetworkPlayer, string, object[])>();
 		internal static readonly Dictionary<string, int> PingTimes = new Dictionary<string, int>();
+		/// <summary>Ports another program on this machine listens on.</summary>
+		internal static readonly HashSet<int> BusyPorts = new HashSet<int>();
 		static readonly bool[] sending = Enumerable.Repeat(true, 32).ToArray();
 
 		public static bool isServer => server;
@@ -126,6 +128,7 @@ namespace UnityEngine
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
 		{
 			if (server || client) return NetworkConnectionError.AlreadyConnectedToServer;
+			if (BusyPorts.Contains(listenPort)) return NetworkConnectionError.CreateSocketOrThreadFailure;
 			server = true;
 			maxConnections = connections;
 			Network.listenPort = listenPort;
@@ -208,7 +211,7 @@ namespace UnityEngine
 			isMessageQueueRunning = true;
 			player = new NetworkPlayer();
 		}
-		internal static void ResetAll() { Reset(); Sent.Clear(); PingTimes.Clear(); nextPlayer = 1; MasterServer.Reset(); }
+		internal static void ResetAll() { Reset(); Sent.Clear(); PingTimes.Clear(); BusyPorts.Clear(); nextPlayer = 1; MasterServer.Reset(); }
 		internal static NetworkPlayer NewClient() { var p = new NetworkPlayer { id = nextPlayer++ }; clients.Add(p); return p; }
 	}
 
@@ -222,12 +225,14 @@ namespace UnityEngine
 
 		internal static bool Known(HostData h) => hosts.Contains(h);
 		internal static void Add(HostData h) => hosts.Add(h);
+		internal static void Remove(HostData h) => hosts.Remove(h);
 		internal static void Unregister() { hosts.Remove(own); own = null; }
 
-		/// <summary>Lists this peer's server, with its incoming password and port, until its session ends.</summary>
+		/// <summary>Lists this peer's server, with its incoming password and port, until its session ends; a peer that is no server is not listed.</summary>
 		public static void RegisterHost(string gameTypeName, string gameName, string comment)
 		{
 			Unregister();
+			if (!Network.isServer) return;
 			hosts.Add(own = new HostData
 			{
 				gameType = gameTypeName, gameName = gameName, comment = comment, connectedPlayers = 1 + Network.clients.Count,
@@ -266,6 +271,12 @@ namespace UnityEngine
 			MasterServer.Add(h);
 			return h;
 		}
+
+		/// <summary>Takes the game off the master server, as when it ends.</summary>
+		public static void RemoveHost(HostData host) => MasterServer.Remove(host);
+
+		/// <summary>Lets another program on this machine listen on the port, so a server cannot start there.</summary>
+		public static void UsePort(int port) => Network.BusyPorts.Add(port);
 
 		/// <summary>Delivers an RPC from a remote peer to this peer's copy of the view.</summary>
 		public static void Receive(NetworkView view, string name, params object[] args) => view.Invoke(name, args);

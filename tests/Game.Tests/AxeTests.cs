@@ -65,9 +65,13 @@ public class AxeTests : Play
 
 		var rock = new GameObject("Rock");
 		rock.AddComponent<BoxCollider>().size = new Vector3(2, 4, 1);
-		rock.transform.position = new Vector3(30, 0, 33);
+		Rigidbody body = rock.AddComponent<Rigidbody>();
+		body.useGravity = false;
+		rock.transform.position = new Vector3(30, 2.5f, 33);
 		Swing();
 		Assert.Equal("HitUntagged", LastSound);
+		// The swing pushes the rock the way the player looks.
+		Assert.True(Vector3.Dot(body.velocity.normalized, Axe.cameraCast.forward) > 0.999f);
 		Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "HitDefault(Clone)");
 		Assert.Equal("Clean", Blade);
 	}
@@ -118,5 +122,20 @@ public class AxeTests : Play
 		Engine.Frame();
 		Engine.Frame();
 		Assert.False(tree);
+	}
+
+	[Fact]
+	public void InAHostedGameTheHarvesterAloneSendsTheTreeDeletionToThePeers()
+	{
+		GameObject player = Host();
+		Hide("MobSpawner");
+		Equip("Axe");
+		Axe = Object.FindObjectsOfType<AxeControl>().Single();
+		TerrainData data = GameObject.FindWithTag("MainTerrain").GetComponent<Terrain>().terrainData;
+		int trees = data.treeInstances.Length;
+		player.transform.position = new Vector3(5, 0, 6.2f);
+		Swing();
+		Assert.Equal(trees - 1, data.treeInstances.Length);
+		Assert.Equal(new[] { "System" }, Engine.SentRPCs.Where(r => r.Name == "DeleteTree").Select(r => r.View.name));
 	}
 }

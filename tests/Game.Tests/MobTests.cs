@@ -30,7 +30,7 @@ public class MobTests : Play
 		Assert.True((Ground(points[0]) - agent.destination).magnitude < 0.01f);
 		Assert.True(ai.anim.GetFloat("Speed") > 0);
 		Vector3 first = Ground(points[0]), second = Ground(points[1]);
-		Assert.True(Until(() => (ai.transform.position - first).sqrMagnitude < 8, 20));
+		Assert.True(Until(() => (ai.transform.position - first).sqrMagnitude < 4, 20));
 		float arrived = Time.time;
 		Assert.True(Until(() => agent.destination != first, 3));
 		Assert.InRange(Time.time - arrived, ai.WaypointWait - 0.05f, ai.WaypointWait + 0.05f);
@@ -41,6 +41,8 @@ public class MobTests : Play
 		Assert.True(Until(() => ai.AiState == AIState.GoTo, 8));
 		Assert.Equal(player.transform, ai.curEnemy);
 		Assert.True(Until(() => hp.health < 100, 10));
+		// It bites from within its stop distance of 2.
+		Assert.True((ai.transform.position - player.transform.position).magnitude < 2);
 		Assert.Equal(100 - 1000, hp.health);
 		Assert.True(ai.anim.GetBool("DoMelee"));
 		Engine.Frame();
@@ -75,6 +77,38 @@ public class MobTests : Play
 		Assert.Equal(0.25f, meat.transform.position.y, 3);
 		Assert.True(ai);
 		Assert.True(Until(() => !ai, 0.2f));
+	}
+
+	[Fact]
+	public void InAHostedGameHitsAndMobMovesAreNotKeptForLateJoinersAndOnlyTheOwnerExplodesAGrenade()
+	{
+		GameObject player = Host();
+		Hide("MobSpawner");
+		Health hp = player.GetComponent<Health>();
+		player.transform.position = Find<Trap>("Trap").transform.position;
+		Engine.Run(0.1f);
+		Assert.True(hp.health < 100);
+		player.transform.position = Vector3.zero;
+		AIMain ai = Zombie(0, 4);
+		float trapped = hp.health;
+		Assert.True(Until(() => hp.health < trapped, 10));
+		Assert.Contains(Engine.SentRPCs, r => r.Name == "ApplyDamage");
+		Assert.DoesNotContain(Engine.SentRPCs, r => r.Name == "ApplyDamage" && r.Mode == RPCMode.AllBuffered);
+
+		// A dead mob's animator is stopped on every peer: the speed goes out as a float.
+		ai.Model.Find("Head").SendMessage("ApplyDamage", 1f);
+		Engine.Frame();
+		Assert.Contains(Engine.SentRPCs, r => r.Name == "AnimSpeed" && r.Args[0] is float s && s == 0 && !(bool)r.Args[1]);
+		Assert.All(Engine.SentRPCs.Where(r => r.Name == "AnimSpeed"), r => Assert.IsType<float>(r.Args[0]));
+		// Only the dead mob's last state is kept, not every frame's speed nor every bite.
+		Assert.Single(Engine.SentRPCs, r => r.Name == "AnimSpeed" && r.Mode == RPCMode.AllBuffered);
+		Assert.Single(Engine.SentRPCs, r => r.Name == "SetMelee" && r.Mode == RPCMode.AllBuffered);
+
+		// Another player's grenade lands here: its owner explodes it, not this peer.
+		var shell = (GameObject)Engine.InstantiateFor(Engine.ConnectClient(), Scenes.P.GrenadeShell, new Vector3(0, 2, 3), Quaternion.identity);
+		Engine.Run(2);
+		Assert.True(shell);
+		Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name == "Explosion(Clone)");
 	}
 
 	[Fact]
@@ -131,5 +165,16 @@ public class MobTests : Play
 		Engine.Run(7.1f);
 		Assert.True(Until(() => taken.SpawnedObject, 10));
 		Assert.Equal("Apple", taken.SpawnedObject.GetComponent<GetItem>().Name);
+
+		// Picked up again and again, the loot keeps coming back as fast as at first.
+		foreach (Loot kind in loot.Loots) kind.SpawnDelay = 0;
+		float start = Time.time;
+		for (int i = 0; i < 40; i++)
+		{
+			Object.Destroy(taken.SpawnedObject);
+			Engine.Frame();
+			Assert.True(Until(() => taken.SpawnedObject, 5));
+		}
+		Assert.InRange(Time.time - start, 0, 20);
 	}
 }

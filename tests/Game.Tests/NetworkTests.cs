@@ -61,6 +61,13 @@ public class MultiplayerTests : Play
 		Assert.False(Network.isServer);
 
 		Manager.ServerName("Woods");
+		Manager.ServerPort("25999");
+		Engine.UsePort(25999);
+		Manager.StartServer();
+		Assert.Equal("Error: CreateSocketOrThreadFailure", Error);
+		Engine.Run(0.1f);
+		Assert.Equal("Menu", Application.loadedLevelName);
+		Manager.ServerPort("26000");
 		Manager.StartServer();
 		Assert.True(Network.isServer);
 		Assert.Equal("secret", Network.incomingPassword);
@@ -80,10 +87,10 @@ public class MultiplayerTests : Play
 	}
 
 	[Fact]
-	public void TheServerListShowsARowPerListedHostAndScrollsLongOnes()
+	public void TheServerListShowsARowPerListedHostScrollsLongOnesAndEachRowJoinsTheGameItShows()
 	{
 		Engine.AddHost("SUNKExample", "Camp[Password]", "9", 2, 8, "pw");
-		Engine.AddHost("SUNKExample", "Town", "", 1, 4, "");
+		HostData town = Engine.AddHost("SUNKExample", "Town", "", 1, 4, "");
 		Engine.AddHost("OtherGame", "Elsewhere", "9", 1, 4, "");
 		ToMenu();
 		Menu.OpenScreen((int)MainMenu.Multiplayer);
@@ -94,7 +101,7 @@ public class MultiplayerTests : Play
 		Assert.Equal((9, 8), (rows[0].serverVersion, rows[1].serverVersion));
 		Assert.Equal(new Vector3(-137, -35, 0), rows[1].transform.localPosition);
 
-		Engine.AddHost("SUNKExample", "The Very Long Named Northern Forest", "9", 1, 4, "");
+		HostData forest = Engine.AddHost("SUNKExample", "The Very Long Named Northern Forest", "9", 1, 4, "");
 		Manager.RefreshHostList();
 		Engine.Frame();
 		Manager.RefreshHostList();
@@ -105,6 +112,15 @@ public class MultiplayerTests : Play
 		Assert.Equal(full.Substring(1), longRow.text);
 		Assert.True(Until(() => longRow.text == full.Substring(full.Length - 40), 3));
 		Assert.True(Until(() => longRow.text == full, 3));
+
+		// Town ends: the rows still show it until the next refresh, and the last row joins the forest.
+		Engine.RemoveHost(town);
+		Manager.RefreshHostList();
+		Engine.Frame();
+		Manager.Username("Bob");
+		Object.FindObjectsOfType<ServerButtonHandler>().Last().JoinServer();
+		Assert.True(Until(() => Network.isClient, 1));
+		Assert.Equal(2, forest.connectedPlayers);
 	}
 
 	[Fact]
@@ -162,6 +178,9 @@ public class MultiplayerTests : Play
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.True(Virtual.Player.GetComponent<NetworkView>().isMine);
 		Assert.Contains("Server Joined", Engine.Log);
+		// Mobs are the host's: a client spawns none, also once its player is found.
+		Engine.Run(6.5f);
+		Assert.Empty(Object.FindObjectsOfType<AIMain>());
 		Inv.LoadMenu();
 		Assert.Equal(1, camp.connectedPlayers);
 	}
@@ -169,14 +188,6 @@ public class MultiplayerTests : Play
 
 public class SessionTests : Play
 {
-	static GameObject Join(NetworkPlayer client, string name, int version)
-	{
-		var copy = (GameObject)Engine.InstantiateFor(client, Scenes.P.Player, new Vector3(3, 0, 3), Quaternion.identity);
-		Engine.Receive(copy.GetComponent<NetworkView>(), "SyncVersion", version);
-		Engine.Receive(copy.GetComponent<NetworkView>(), "SyncName", name, "");
-		return copy;
-	}
-
 	[Fact]
 	public void ThePlayerListShowsPlayersAndPingsAndTheHostKicksAndVersionKicks()
 	{
@@ -198,8 +209,12 @@ public class SessionTests : Play
 		Assert.Contains("Bob disconnected", Find<Text>("ChatText").text);
 		Engine.Run(2);
 		Assert.Equal(2, Find<Text>("ChatText").text.Split('\n').Count(l => l == "Bob disconnected"));
+		Engine.Run(1.1f);
+		Assert.Equal(new[] { "Ann" }, Object.FindObjectsOfType<PlayerHere>().Where(r => r.transform.parent.name == "Rows").Select(r => r.transform.Find("Name").GetComponent<Text>().text));
 
+		// Carl's player object arrives after the check that saw his connection.
 		NetworkPlayer carl = Engine.ConnectClient();
+		Engine.Run(2.1f);
 		GameObject carlsPlayer = Join(carl, "Carl", 8);
 		Assert.True(Until(() => Engine.Log.Contains("Disconnect Carl"), 2.1f));
 		Engine.Run(4.9f);
@@ -244,6 +259,8 @@ public class SessionTests : Play
 		var tree = (GameObject)Virtual.Instantiate(Scenes.P.FallingTree, new Vector3(20, 2, 20), Quaternion.identity, Where.Local);
 		Engine.Frame();
 		Assert.Contains(Engine.SentRPCs, r => r.Name == "SyncTPos" && r.View.gameObject == tree && (Vector3)r.Args[0] == tree.transform.position);
+		Engine.Run(0.1f);
+		Assert.Single(Engine.SentRPCs, r => r.View.gameObject == tree && r.Mode == RPCMode.OthersBuffered);
 
 		NetworkPlayer bob = Engine.ConnectClient();
 		var copy = (GameObject)Engine.InstantiateFor(bob, Scenes.P.Player, new Vector3(5, 0, 5), Quaternion.identity);
@@ -260,5 +277,12 @@ public class SessionTests : Play
 		NetworkView label = copy.GetComponent<Inventory3D>().PlayerText;
 		Engine.Receive(label, "SyncName", "Bob");
 		Assert.Equal(("Bob", "Bob"), (label.GetComponent<TextMesh>().text, label.name));
+
+		var theirs = (GameObject)Engine.InstantiateFor(bob, Scenes.P.FallingTree, new Vector3(30, 2, 30), Quaternion.identity);
+		Engine.Frame();
+		Engine.Receive(theirs.GetComponent<NetworkView>(), "StartSync", new Vector3(30, 2, 30), Quaternion.identity);
+		Engine.Receive(theirs.GetComponent<NetworkView>(), "SyncTPos", new Vector3(32, 2, 30));
+		Engine.Run(0.5f);
+		Assert.InRange(theirs.transform.position.x, 30.5f, 32);
 	}
 }

@@ -94,4 +94,13 @@ public abstract class Play : IDisposable
 		Engine.Run(0.5f);
 	}
 	protected static void Hide(string name) => GameObject.Find(name).SetActive(false);
+
+	/// <summary>A remote client's player arrives on this server with its version and name.</summary>
+	protected static GameObject Join(NetworkPlayer client, string name, int version)
+	{
+		var copy = (GameObject)Engine.InstantiateFor(client, Scenes.P.Player, new Vector3(3, 0, 3), Quaternion.identity);
+		Engine.Receive(copy.GetComponent<NetworkView>(), "SyncVersion", version);
+		Engine.Receive(copy.GetComponent<NetworkView>(), "SyncName", name, "");
+		return copy;
+	}
 }

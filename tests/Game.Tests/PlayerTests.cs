@@ -177,13 +177,20 @@ public class PlayerTests : Play
 		Assert.Equal(2, Inv.CountItem("Wood"));
 		Assert.Contains(GameObject.FindGameObjectsWithTag("Item"), g => g.name == "Wood(Clone)");
 
+		// Finished while out of view and far away, the storage takes nothing on E.
 		GameObject shed = GameObject.Find("Storage");
-		shed.GetComponent<BluePrint>().howMuch = new[] { 2, 1, 0, 0 };
-		player.transform.position = new Vector3(-8, 0, -5);
-		Engine.Run(3.5f);
 		Storage storage = shed.GetComponent<Storage>();
+		storage.rend.enabled = false;
+		shed.GetComponent<BluePrint>().howMuch = new[] { 2, 1, 0, 0 };
+		Engine.Run(0.5f);
 		Assert.True(storage.enabled);
 		Engine.Tap(KeyCode.G);
+		Engine.Tap(KeyCode.E);
+		Engine.Frame();
+		Assert.Equal((0, 2), (storage.WoodIn, Inv.CountItem("Wood")));
+		storage.rend.enabled = true;
+		player.transform.position = new Vector3(-8, 0, -5);
+		Engine.Run(3.5f);
 		Engine.Tap(KeyCode.E);
 		Engine.Tap(KeyCode.E);
 		Engine.Frame();

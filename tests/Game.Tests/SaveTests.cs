@@ -59,18 +59,42 @@ public class SaveTests : Play
 	}
 
 	[Fact]
-	public void ASaveHoldingAnyOtherTypeIsRefused()
+	public void InAHostedGameEachPlayerIsSavedWhereHeStands()
+	{
+		GameObject player = Host("Ann");
+		Join(Engine.ConnectClient(), "Bob", 9);
+		player.transform.position = new Vector3(-10, 0, 3);
+		Assert.True(Until(() => GameObject.Find("SleepButton"), 5.1f));
+		Engine.Tap(KeyCode.Z);
+		Assert.True(Until(() => File.Exists(Path.Combine(Application.persistentDataPath, "Save", "Save.KS")), 0.1f));
+
+		Inv.LoadMenu();
+		ToMenu();
+		Menu.Continue();
+		Assert.True(Until(() => Application.loadedLevelName == "Game" && Virtual.Player));
+		Engine.Run(0.1f);
+		Assert.Equal(new Vector3(-10, 0, 3), Virtual.Player.transform.position);
+	}
+
+	[Fact]
+	public void AMissingSaveLoadsNothingAndASaveHoldingAnyOtherTypeIsRefusedOnce()
 	{
 		ToMenu();
 		Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Save"));
+		Menu.Continue();
+		Assert.True(Until(() => Virtual.Player));
+		Engine.Run(0.1f);
+		Assert.Empty(Errors);
+		Inv.LoadMenu();
+		ToMenu();
 		using (var file = File.Create(Path.Combine(Application.persistentDataPath, "Save", "Save.KS")))
 #pragma warning disable SYSLIB0011
 			new BinaryFormatter().Serialize(file, new System.DateTime(2020, 1, 1));
 #pragma warning restore SYSLIB0011
 		Menu.Continue();
 		Assert.True(Until(() => Virtual.Player));
-		Engine.Frame();
-		Assert.Contains(Errors, e => e.Contains("SerializationException: Unexpected type in save file: System.DateTime"));
+		Engine.Run(0.1f);
+		Assert.Contains("SerializationException: Unexpected type in save file: System.DateTime", Assert.Single(Errors));
 	}
 }
 

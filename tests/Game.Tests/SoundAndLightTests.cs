@@ -11,6 +11,7 @@ public class SoundAndLightTests : Play
 		AdvFootstepSystem steps = player.GetComponent<AdvFootstepSystem>();
 		AudioSource[] feet = player.transform.Find("Feet").GetComponentsInChildren<AudioSource>();
 		string[] Heard() => feet.SelectMany(f => f.Played).Select(c => c.name).ToArray();
+		string LastStep() => Engine.Sounds.Last(s => feet.Contains(s.Source)).Clip.name;
 		player.transform.position = new Vector3(2, 0, 0);
 		Engine.Run(1);
 		Assert.Empty(Heard());
@@ -40,6 +41,21 @@ public class SoundAndLightTests : Play
 		Assert.True(Until(() => loop.PlayHere.volume >= 1, 2));
 		Assert.Equal("LoopGrass", loop.PlayHere.clip.name);
 		Assert.True(loop.PlayHere.isPlaying);
+
+		// With a walking stride up to 4 units a second and a running one up to 10, walking (3) and
+		// running (6) each pick their own.
+		StrideToSound walk = steps.mapStrideToTextureGroups[0];
+		walk.maxStrideSpeed = 4;
+		var runGrass = new TextureGroup { name = "Grass", textures = walk.textureGroups[0].textures, moveClips = new[] { AudioClip.Create("RunGrass", 300, 1, 1000, false) } };
+		steps.mapStrideToTextureGroups = new[] { walk, new StrideToSound { name = "Run", strideLength = 1, maxStrideSpeed = 10, textureGroups = new[] { runGrass } } };
+		Engine.Press(KeyCode.W);
+		Engine.Run(0.5f);
+		Assert.Equal("StepGrass", LastStep());
+		Engine.Press(KeyCode.LeftShift);
+		Engine.Run(0.5f);
+		Engine.Release(KeyCode.LeftShift);
+		Engine.Release(KeyCode.W);
+		Assert.Equal("RunGrass", LastStep());
 	}
 
 	[Fact]

@@ -49,7 +49,7 @@ public class StartTests : Play
 	}
 
 	[Fact]
-	public void TabWritesTheScreenAsPngAndRandomIdGrowsTheName()
+	public void TabWritesTheScreenAsPngAndRandomIdAddsANumberToTheName()
 	{
 		NewGame();
 		Engine.Tap(KeyCode.Tab);
@@ -62,7 +62,8 @@ public class StartTests : Play
 		SaveTOPNG camera = Find<SaveTOPNG>("ScreenshotCamera");
 		camera.RandomID = true;
 		Engine.Tap(KeyCode.Tab);
-		Assert.Matches("^Shot\\d{1,3}$", camera.Name);
-		Assert.True(File.Exists(Path.Combine(Application.dataPath, "Rendered", camera.Name + ".png")));
+		Assert.Equal("Shot", camera.Name);
+		string numbered = Directory.GetFiles(Path.Combine(Application.dataPath, "Rendered")).Single(f => f != first);
+		Assert.Matches("^Shot\\d{1,3}\\.png$", Path.GetFileName(numbered));
 	}
 }

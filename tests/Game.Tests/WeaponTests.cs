@@ -38,9 +38,11 @@ public class WeaponTests : Play
 		Engine.Release(KeyCode.R);
 		Assert.Equal("5/0", Find<Text>("WeaponInfo").text);
 
+		upDown.Played.Clear();
 		Inv.AddItem("Wood", 1);
 		Engine.Run(0.5f);
 		Assert.Equal("Wood", Hands.TwoWeapon);
+		Assert.Equal(new[] { "Down", "Up" }, upDown.Played);
 		Assert.True(Holding("Wood"));
 		Assert.Equal(("", ""), (Find<Text>("WeaponName").text, Find<Text>("WeaponInfo").text));
 		Virtual.Player.SendMessage("NewWeapon", "Axe");
@@ -49,6 +51,14 @@ public class WeaponTests : Play
 		Inv.DropWood();
 		Assert.True(Until(() => Hands.TwoWeapon == "Hands", 1));
 		Assert.True(Holding("Hands"));
+		// The axe taken just after the last wood goes stays in hand.
+		Inv.AddItem("Wood", 1);
+		Assert.True(Until(() => Holding("Wood"), 1));
+		Inv.DropWood();
+		Engine.Run(0.1f);
+		Virtual.Player.SendMessage("NewWeapon", "Axe");
+		Engine.Run(1);
+		Assert.True(Holding("Axe"));
 	}
 
 	[Fact]
