@@ -19,11 +19,7 @@ public class SyncPosition : MonoBehaviour
 	{
 		this.View = base.GetComponent<NetworkView> ();
 		// The owner sends from Update; on the other peers Update eases toward what the RPCs bring.
-		if (!this.View.isMine) {
-			this.Enable = false;
-		} else {
-			this.Enable = true;
-		}
+		this.Enable = this.View.isMine;
 		this.myTransform = base.transform;
 		this.OldPos = this.myTransform.position;
 	}

@@ -6,9 +6,10 @@ public class AxeTests : Play
 {
 	static AxeControl Axe;
 
-	static GameObject StartWithAxe()
+	/// <summary>The axe in hand of the player the start gives, a quiet single-player game unless told.</summary>
+	static GameObject StartWithAxe(GameObject player = null)
 	{
-		GameObject player = QuietGame();
+		player ??= QuietGame();
 		Equip("Axe");
 		Axe = Object.FindObjectsOfType<AxeControl>().Single();
 		return player;
@@ -127,10 +128,8 @@ public class AxeTests : Play
 	[Fact]
 	public void InAHostedGameTheHarvesterAloneSendsTheTreeDeletionToThePeers()
 	{
-		GameObject player = Host();
+		GameObject player = StartWithAxe(Host());
 		Hide("MobSpawner");
-		Equip("Axe");
-		Axe = Object.FindObjectsOfType<AxeControl>().Single();
 		TerrainData data = GameObject.FindWithTag("MainTerrain").GetComponent<Terrain>().terrainData;
 		int trees = data.treeInstances.Length;
 		player.transform.position = new Vector3(5, 0, 6.2f);
