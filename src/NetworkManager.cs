@@ -169,14 +169,14 @@ public class NetworkManager : MonoBehaviour
                 //Require this password from clients who try to connect
                 Network.incomingPassword = advancedSettings.password;
                 //Initialize the Server
-                error = Network.InitializeServer(int.Parse(advancedSettings.maxPlayers) - 1, int.Parse(advancedSettings.serverPort), useNat);
+                error = Network.InitializeServer(max - 1, port, useNat);
                 //Register the server at the Master server so other player know it exists.
                 MasterServer.RegisterHost(advancedSettings.gameName, advancedSettings.serverName, string.Empty + MultiplayerVersion);
             }
             else if (advancedSettings.password == string.Empty || !advancedSettings.passwordProtected)
             {
                 //Initialize the Server
-                error = Network.InitializeServer(int.Parse(advancedSettings.maxPlayers) - 1, int.Parse(advancedSettings.serverPort), useNat);
+                error = Network.InitializeServer(max - 1, port, useNat);
                 //Register the server at the Master server so other player know it exists.
                 MasterServer.RegisterHost(advancedSettings.gameName, advancedSettings.serverName, string.Empty + MultiplayerVersion);
             }
