@@ -39,25 +39,23 @@ public class MSpawn : MonoBehaviour
 
 	private void DeleteOld ()
 	{
-		Mobe[] mobs = this.Mobs;
-		for (int i = 0; i < mobs.Length; i++) {
-			Mobe mobe = mobs [i];
-			foreach (Transform current in mobe.Spawned) {
-				bool flag = false;
-				if (current) {
-					GameObject[] players = this.Players;
-					for (int j = 0; j < players.Length; j++) {
-						GameObject gameObject = players [j];
+		for (int i = 0; i < this.Mobs.Length; i++) {
+			Mobe mobe = this.Mobs [i];
+			foreach (Transform mob in mobe.Spawned) {
+				bool nearPlayer = false;
+				if (mob) {
+					for (int j = 0; j < this.Players.Length; j++) {
+						GameObject player = this.Players [j];
 						// The fixed 22500 is 150 squared; it does not follow MaxDistanceToPlayer. A
 						// player who left since the last rescan is skipped.
-						if (gameObject && (gameObject.transform.position - current.position).sqrMagnitude < 22500f) {
-							flag = true;
+						if (player && (player.transform.position - mob.position).sqrMagnitude < 22500f) {
+							nearPlayer = true;
 							break;
 						}
 					}
 				}
-				if (!flag && current) {
-					Virtual.Destroy (current.gameObject);
+				if (!nearPlayer && mob) {
+					Virtual.Destroy (mob.gameObject);
 				}
 			}
 		}
@@ -79,71 +77,69 @@ public class MSpawn : MonoBehaviour
 				this.curMob = 0;
 			}
 			Mobe mobe = this.Mobs [this.curMob];
-			GameObject[] players = this.Players;
-			for (int i = 0; i < players.Length; i++) {
-				GameObject player = players [i];
-				Transform transform = this.FindNearPoint (player, mobe);
-				if (transform) {
-					GameObject gameObject = null;
+			for (int i = 0; i < this.Players.Length; i++) {
+				GameObject player = this.Players [i];
+				Transform point = this.FindNearPoint (player, mobe);
+				if (point) {
+					GameObject mob = null;
 					if (!this.InNetwork) {
-						gameObject = (GameObject)UnityEngine.Object.Instantiate (mobe.Mob [UnityEngine.Random.Range (0, mobe.Mob.Length)], transform.position, transform.rotation);
+						mob = (GameObject)UnityEngine.Object.Instantiate (mobe.Mob [UnityEngine.Random.Range (0, mobe.Mob.Length)], point.position, point.rotation);
 					} else {
 						// Network.Instantiate uses group 5.
-						gameObject = (GameObject)Network.Instantiate (mobe.Mob [UnityEngine.Random.Range (0, mobe.Mob.Length)], transform.position, transform.rotation, 5);
+						mob = (GameObject)Network.Instantiate (mobe.Mob [UnityEngine.Random.Range (0, mobe.Mob.Length)], point.position, point.rotation, 5);
 					}
-					mobe.Spawned.Add (gameObject.transform);
-					this.mobs.Add (gameObject.transform);
+					mobe.Spawned.Add (mob.transform);
+					this.mobs.Add (mob.transform);
 				}
 			}
 		}
 		base.Invoke ("AutoUpdate", 3f);
 	}
 
-	private Transform FindNearPoint (GameObject player, Mobe curMob)
+	private Transform FindNearPoint (GameObject player, Mobe mobe)
 	{
-		Transform transform = null;
+		Transform nearest = null;
 		if (player) {
 			Vector3 position = player.transform.position;
-			float num = float.PositiveInfinity;
-			float num2 = 0f;
+			float nearestDist = float.PositiveInfinity;
+			float dist = 0f;
 			// ClearMobs schedules another call of itself every time it runs, so each search adds
 			// one more pending 60-second cleanup.
 			this.ClearMobs ();
-			Transform[] spawnPoints = curMob.SpawnPoints;
-			for (int i = 0; i < spawnPoints.Length; i++) {
-				Transform transform2 = spawnPoints [i];
-				num2 = (transform2.position - position).sqrMagnitude;
-				if (num2 < num) {
-					transform = transform2;
-					num = num2;
+			for (int i = 0; i < mobe.SpawnPoints.Length; i++) {
+				Transform spawnPoint = mobe.SpawnPoints [i];
+				dist = (spawnPoint.position - position).sqrMagnitude;
+				if (dist < nearestDist) {
+					nearest = spawnPoint;
+					nearestDist = dist;
 				}
 			}
-			bool flag = true;
-			List<Transform> list = new List<Transform> (0);
+			bool belowMax = true;
+			List<Transform> alive = new List<Transform> (0);
 			// Destroyed entries are removed from Spawned before it is counted against MaxMob.
-			foreach (Transform current in curMob.Spawned) {
-				if (current) {
-					list.Add (current);
+			foreach (Transform spawned in mobe.Spawned) {
+				if (spawned) {
+					alive.Add (spawned);
 				}
 			}
-			int num3 = 0;
-			foreach (Transform current2 in this.mobs) {
-				if (transform && current2) {
-					if ((current2.position - transform.position).sqrMagnitude < this.MaxDistanceToPlayer) {
-						num3++;
+			int nearMobs = 0;
+			foreach (Transform mob in this.mobs) {
+				if (nearest && mob) {
+					if ((mob.position - nearest.position).sqrMagnitude < this.MaxDistanceToPlayer) {
+						nearMobs++;
 					}
 				}
 			}
-			curMob.Spawned = list;
+			mobe.Spawned = alive;
 			// Spawning still happens when the count equals MaxMob; only going above it stops
 			// spawning.
-			if (curMob.Spawned.Count > curMob.MaxMob) {
-				flag = false;
+			if (mobe.Spawned.Count > mobe.MaxMob) {
+				belowMax = false;
 			}
 			// Spawns only if the nearest point is inside the radius and fewer than MaxNear
 			// creatures are near that point.
-			if (this.MaxDistanceToPlayer > num && flag && num3 < curMob.MaxNear) {
-				return transform;
+			if (this.MaxDistanceToPlayer > nearestDist && belowMax && nearMobs < mobe.MaxNear) {
+				return nearest;
 			}
 			return null;
 		}
@@ -152,13 +148,13 @@ public class MSpawn : MonoBehaviour
 
 	private void ClearMobs ()
 	{
-		List<Transform> list = new List<Transform> (0);
-		foreach (Transform current in this.mobs) {
-			if (current) {
-				list.Add (current);
+		List<Transform> alive = new List<Transform> (0);
+		foreach (Transform mob in this.mobs) {
+			if (mob) {
+				alive.Add (mob);
 			}
 		}
-		this.mobs = list;
+		this.mobs = alive;
 		base.Invoke ("ClearMobs", 60f);
 	}
 }
