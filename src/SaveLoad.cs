@@ -76,44 +76,41 @@ public class SaveLoad : MonoBehaviour
 			binaryFormatter.Binder = new SaveBinder ();
 			SaveType saveType = (SaveType)binaryFormatter.Deserialize (fileStream);
 			fileStream.Close ();
-			SavedBuild[] builds = saveType.Builds;
-			for (int i = 0; i < builds.Length; i++) {
-				SavedBuild savedBuild = builds [i];
+			for (int i = 0; i < saveType.Builds.Length; i++) {
+				SavedBuild savedBuild = saveType.Builds [i];
 				// The saved id indexes Buildings, so the order of that array has to stay the same
 				// between save and load.
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate (this.Buildings [savedBuild.id].SpawnObject, savedBuild.trans.GetVector3 (), savedBuild.trans.GetQuaterion ());
-				BluePrint component = gameObject.GetComponent<BluePrint> ();
-				component.howMuch = savedBuild.HaveItems;
+				GameObject building = (GameObject)UnityEngine.Object.Instantiate (this.Buildings [savedBuild.id].SpawnObject, savedBuild.trans.GetVector3 (), savedBuild.trans.GetQuaterion ());
+				BluePrint blueprint = building.GetComponent<BluePrint> ();
+				blueprint.howMuch = savedBuild.HaveItems;
 				if (savedBuild.Storage) {
-					component.GetComponent<Storage> ().WoodIn = savedBuild.HaveStorage;
+					blueprint.GetComponent<Storage> ().WoodIn = savedBuild.HaveStorage;
 				}
 			}
-			GameObject[] gameObjects = GameObject.FindGameObjectsWithTag ("Player");
-			for (int j = 0; j < gameObjects.Length; j++) {
-				GameObject gameObject2 = gameObjects [j];
-				Inventory3D component2 = gameObject2.GetComponent<Inventory3D> ();
-				PlayerPre[] players = saveType.Players;
-				for (int k = 0; k < players.Length; k++) {
-					PlayerPre playerPre = players [k];
+			GameObject[] players = GameObject.FindGameObjectsWithTag ("Player");
+			for (int j = 0; j < players.Length; j++) {
+				GameObject player = players [j];
+				Inventory3D inv = player.GetComponent<Inventory3D> ();
+				for (int k = 0; k < saveType.Players.Length; k++) {
+					PlayerPre playerPre = saveType.Players [k];
 					// A saved player is applied only when both name and Pass match the live
 					// player; the first match wins.
-					if (playerPre.PlayerName == component2.Name && playerPre.PlayerPass == component2.Pass) {
-						SaveItem[] items = playerPre.Items;
-						for (int l = 0; l < items.Length; l++) {
-							SaveItem saveItem = items [l];
+					if (playerPre.PlayerName == inv.Name && playerPre.PlayerPass == inv.Pass) {
+						for (int l = 0; l < playerPre.Items.Length; l++) {
+							SaveItem saveItem = playerPre.Items [l];
 							// Saved items are added to the current inventory, not used to replace
 							// it.
-							component2.AddItem (saveItem.Name, saveItem.HowMuch);
+							inv.AddItem (saveItem.Name, saveItem.HowMuch);
 						}
-						Health hp = component2.hp;
+						Health hp = inv.hp;
 						hp.health = playerPre.hp;
 						hp.Food = playerPre.food;
 						hp.force = playerPre.force;
 						hp.MaxForce = playerPre.maxforce;
 						hp.bloodGoOut = playerPre.outBlood;
 						hp.fracture = playerPre.fracture;
-						gameObject2.transform.position = playerPre.Trans.GetVector3 ();
-						gameObject2.transform.rotation = playerPre.Trans.GetQuaterion ();
+						player.transform.position = playerPre.Trans.GetVector3 ();
+						player.transform.rotation = playerPre.Trans.GetQuaterion ();
 						break;
 					}
 				}
@@ -122,81 +119,80 @@ public class SaveLoad : MonoBehaviour
 		// Load is cleared on every frame, so a load request lasts for one frame only.
 		this.Load = false;
 		if (this.DoSave) {
-			SaveType saveType2 = new SaveType ();
-			List<PlayerPre> list = new List<PlayerPre> (0);
-			List<SavedBuild> list2 = new List<SavedBuild> (0);
-			GameObject[] array = GameObject.FindGameObjectsWithTag ("Player");
+			SaveType saveType = new SaveType ();
+			List<PlayerPre> savedPlayers = new List<PlayerPre> (0);
+			List<SavedBuild> savedBuilds = new List<SavedBuild> (0);
+			GameObject[] players = GameObject.FindGameObjectsWithTag ("Player");
 			// One PlayerPre is reused and cloned per player; each player gets a new Trans because
 			// the clone is shallow.
-			PlayerPre playerPre2 = new PlayerPre ();
-			List<SaveItem> list3 = new List<SaveItem> (0);
-			for (int m = 0; m < array.Length; m++) {
-				GameObject gameObject3 = array [m];
-				Inventory3D component3 = gameObject3.GetComponent<Inventory3D> ();
-				foreach (Item current in component3.Items) {
-					list3.Add (new SaveItem (current.Name, current.Have));
+			PlayerPre playerPre = new PlayerPre ();
+			List<SaveItem> items = new List<SaveItem> (0);
+			for (int m = 0; m < players.Length; m++) {
+				GameObject player = players [m];
+				Inventory3D inv = player.GetComponent<Inventory3D> ();
+				foreach (Item item in inv.Items) {
+					items.Add (new SaveItem (item.Name, item.Have));
 				}
-				Health hp2 = component3.hp;
-				playerPre2.food = hp2.Food;
-				playerPre2.hp = hp2.health;
-				playerPre2.fracture = hp2.fracture;
-				playerPre2.outBlood = hp2.bloodGoOut;
-				playerPre2.force = hp2.force;
-				playerPre2.maxforce = hp2.MaxForce;
-				playerPre2.Items = list3.ToArray ();
+				Health hp = inv.hp;
+				playerPre.food = hp.Food;
+				playerPre.hp = hp.health;
+				playerPre.fracture = hp.fracture;
+				playerPre.outBlood = hp.bloodGoOut;
+				playerPre.force = hp.force;
+				playerPre.maxforce = hp.MaxForce;
+				playerPre.Items = items.ToArray ();
 				// Clearing after ToArray keeps each player's items separate while the list is
 				// reused.
-				list3.Clear ();
-				playerPre2.Trans = new Trans ();
-				playerPre2.Trans.SetVector3 (gameObject3.transform.position);
-				playerPre2.Trans.SetQuaterion (gameObject3.transform.rotation);
-				playerPre2.PlayerName = component3.Name;
-				playerPre2.PlayerPass = component3.Pass;
-				list.Add ((PlayerPre)playerPre2.Clone ());
+				items.Clear ();
+				playerPre.Trans = new Trans ();
+				playerPre.Trans.SetVector3 (player.transform.position);
+				playerPre.Trans.SetQuaterion (player.transform.rotation);
+				playerPre.PlayerName = inv.Name;
+				playerPre.PlayerPass = inv.Pass;
+				savedPlayers.Add ((PlayerPre)playerPre.Clone ());
 			}
-			saveType2.Players = list.ToArray ();
-			GameObject[] array2 = GameObject.FindGameObjectsWithTag ("Build");
+			saveType.Players = savedPlayers.ToArray ();
+			GameObject[] builds = GameObject.FindGameObjectsWithTag ("Build");
 			// One SavedBuild is reused; id keeps its old value if no PreBuild name matches.
-			SavedBuild savedBuild2 = new SavedBuild ();
-			if (array2.Length > 0) {
-				GameObject[] array3 = array2;
-				for (int n = 0; n < array3.Length; n++) {
-					GameObject gameObject4 = array3 [n];
-					BluePrint component4 = gameObject4.GetComponent<BluePrint> ();
-					savedBuild2.Name = component4.Name;
-					for (int num = 0; num < this.Buildings.Length; num++) {
-						PreBuild preBuild = this.Buildings [num];
-						if (preBuild.Name == savedBuild2.Name) {
-							savedBuild2.id = num;
+			SavedBuild savedBuild = new SavedBuild ();
+			if (builds.Length > 0) {
+				for (int n = 0; n < builds.Length; n++) {
+					GameObject build = builds [n];
+					BluePrint blueprint = build.GetComponent<BluePrint> ();
+					savedBuild.Name = blueprint.Name;
+					for (int id = 0; id < this.Buildings.Length; id++) {
+						PreBuild preBuild = this.Buildings [id];
+						if (preBuild.Name == savedBuild.Name) {
+							savedBuild.id = id;
 							break;
 						}
 					}
 					// A new Trans is made for each building because the clone is shallow and would
 					// otherwise share one.
-					savedBuild2.trans = new Trans ();
-					savedBuild2.trans.SetVector3 (gameObject4.transform.position);
-					savedBuild2.trans.SetQuaterion (gameObject4.transform.rotation);
-					savedBuild2.HaveItems = component4.howMuch;
-					Storage component5 = gameObject4.GetComponent<Storage> ();
-					if (component5) {
-						savedBuild2.Storage = true;
-						savedBuild2.HaveStorage = component5.WoodIn;
+					savedBuild.trans = new Trans ();
+					savedBuild.trans.SetVector3 (build.transform.position);
+					savedBuild.trans.SetQuaterion (build.transform.rotation);
+					savedBuild.HaveItems = blueprint.howMuch;
+					Storage storage = build.GetComponent<Storage> ();
+					if (storage) {
+						savedBuild.Storage = true;
+						savedBuild.HaveStorage = storage.WoodIn;
 					} else {
-						savedBuild2.Storage = false;
+						savedBuild.Storage = false;
 					}
-					list2.Add ((SavedBuild)savedBuild2.Clone ());
+					savedBuilds.Add ((SavedBuild)savedBuild.Clone ());
 				}
 			}
-			saveType2.Builds = list2.ToArray ();
-			BinaryFormatter binaryFormatter2 = new BinaryFormatter ();
+			saveType.Builds = savedBuilds.ToArray ();
+			BinaryFormatter binaryFormatter = new BinaryFormatter ();
 			if (!Directory.Exists (this.Folder + "/Save/")) {
 				Directory.CreateDirectory (this.Folder + "/Save/");
 			}
 			// FileMode.Create overwrites the previous save.
-			FileStream fileStream2 = new FileStream (this.Folder + "/Save/Save.KS", FileMode.Create);
+			FileStream fileStream = new FileStream (this.Folder + "/Save/Save.KS", FileMode.Create);
 			Debug.Log (string.Empty + this.Folder + "/Save/Save.KS");
-			binaryFormatter2.Serialize (fileStream2, saveType2);
-			fileStream2.Close ();
+			binaryFormatter.Serialize (fileStream, saveType);
+			fileStream.Close ();
 			this.DoSave = false;
 		}
 	}
