@@ -68,22 +68,22 @@ public class PlayerList : MonoBehaviour
 			// set before each copy is made.
 			this.PH.MyId = i;
 			this.PH.MyPlayer = temp.Player;
-			GameObject gameObject = Object.Instantiate<GameObject> (this.ReadyPlayerInfo);
-			Transform transform = gameObject.transform;
-			transform.SetParent (this.ChildHandle);
-			transform.localScale = this.One;
-			transform.rotation = this.ChildHandle.rotation;
-			vector = transform.rectTransform ().anchoredPosition;
+			GameObject row = Object.Instantiate<GameObject> (this.ReadyPlayerInfo);
+			Transform rowTransform = row.transform;
+			rowTransform.SetParent (this.ChildHandle);
+			rowTransform.localScale = this.One;
+			rowTransform.rotation = this.ChildHandle.rotation;
+			vector = rowTransform.rectTransform ().anchoredPosition;
 			vector.x = 406f;
 			// Rows sit 66 units apart, starting one row down: i = 0 gives y = -66 and i = 2 gives
 			// y = -198.
-			vector.y = (float)(-(float)(66 * (i + 1)));
-			transform.rectTransform ().anchoredPosition = vector;
-			this.DestroyThe.Add (gameObject);
+			vector.y = -66 * (i + 1);
+			rowTransform.rectTransform ().anchoredPosition = vector;
+			this.DestroyThe.Add (row);
 			i++;
 		}
 		Vector2 sizeDelta = this.ChildHandle.rectTransform ().sizeDelta;
-		sizeDelta.y = (float)(68 * this.Players.Length);
+		sizeDelta.y = 68 * this.Players.Length;
 		this.ChildHandle.rectTransform ().sizeDelta = sizeDelta;
 		base.Invoke ("AutoUpdate", 3f);
 	}
@@ -94,11 +94,10 @@ public class PlayerList : MonoBehaviour
 	/// </summary>
 	private void CheckPlayers ()
 	{
-		PlayerInList[] array = this.Players;
-		for (int i = 0; i < array.Length; i++) {
-			PlayerInList temp = array [i];
-			if (!temp.player) {
-				this.NM.chatSys.Disconect (temp.Name);
+		for (int i = 0; i < this.Players.Length; i++) {
+			PlayerInList entry = this.Players [i];
+			if (!entry.player) {
+				this.NM.chatSys.Disconect (entry.Name);
 			}
 		}
 		base.Invoke ("CheckPlayers", 2f);

@@ -34,26 +34,24 @@ public class SoundByStep : MonoBehaviour
 				this.curVolume = 0f;
 				this.Last = this.Naw;
 				this.PlayHere.Stop ();
-				bool flag = false;
-				SoundStep[] soundStep = this.SoundStep;
-				for (int i = 0; i < soundStep.Length; i++) {
-					SoundStep soundStep2 = soundStep [i];
-					Texture2D[] textures = soundStep2.Textures;
-					for (int j = 0; j < textures.Length; j++) {
-						Texture2D texture2D = textures [j];
+				bool found = false;
+				for (int i = 0; i < this.SoundStep.Length; i++) {
+					SoundStep step = this.SoundStep [i];
+					for (int j = 0; j < step.Textures.Length; j++) {
+						Texture2D texture = step.Textures [j];
 						// Textures are matched by name; the first SoundStep that contains the name
 						// wins, and the default clip is used otherwise.
-						if (texture2D.name == this.Naw) {
-							this.PlayHere.clip = soundStep2.Audio;
-							flag = true;
+						if (texture.name == this.Naw) {
+							this.PlayHere.clip = step.Audio;
+							found = true;
 							break;
 						}
 					}
-					if (flag) {
+					if (found) {
 						break;
 					}
 				}
-				if (!flag) {
+				if (!found) {
 					this.PlayHere.clip = this.DefaultClip;
 				}
 				this.PlayHere.Play ();

@@ -16,9 +16,9 @@ public class Starter : MonoBehaviour
 	{
 		Virtual.PreSpawn = this.PreObject;
 		if (!Virtual.InNetwork ()) {
-			int num = UnityEngine.Random.Range (0, this.Points.Length);
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate (this.Player, this.Points [num].position, this.Points [num].rotation);
-			Virtual.Player = gameObject.GetComponent<ToPlayer> ().Player;
+			int point = UnityEngine.Random.Range (0, this.Points.Length);
+			GameObject spawned = (GameObject)UnityEngine.Object.Instantiate (this.Player, this.Points [point].position, this.Points [point].rotation);
+			Virtual.Player = spawned.GetComponent<ToPlayer> ().Player;
 			this.LoadCam.SetActive (false);
 		}
 	}

@@ -22,11 +22,11 @@ public class StorMode : MonoBehaviour
 
 	private void Start ()
 	{
-		string @string = PlayerPrefs.GetString ("Lang");
+		string savedLang = PlayerPrefs.GetString ("Lang");
 		// This list has its own order, so indexes into Mode1 and Mode2 follow it, not the order
 		// used by Translator.
 		for (int i = 0; i < this.Langs.Length; i++) {
-			if (@string == this.Langs [i]) {
+			if (savedLang == this.Langs [i]) {
 				this.lang = i;
 			}
 		}
