@@ -404,7 +404,7 @@ public class AIMain : MonoBehaviour {
 			lastAttack = Time.timeSinceLevelLoad + AttackRange;
 			if(AttackSound && AttackClips.Length > 0)
 			{
-				AttackSound.PlayOneShot(AttackClips[(int)Random.Range(0,AttackClips.Length)]);
+				AttackSound.PlayOneShot(AttackClips[Random.Range(0,AttackClips.Length)]);
 			}
 			if(!InNetwork)
 			{
@@ -467,14 +467,14 @@ public class AIMain : MonoBehaviour {
 		RagdollState rags = (RagdollState)_ragdol;
 		if(rags == RagdollState.Animated)
 		{
-			var comps = Model.GetComponentsInChildren<Rigidbody>() as Rigidbody[]; 
+			var comps = Model.GetComponentsInChildren<Rigidbody>(); 
 			foreach(Rigidbody rg in comps)
 			{
 				rg.isKinematic = true;
 			}
 
 		}else{
-			var comps = Model.GetComponentsInChildren<Rigidbody>() as Rigidbody[]; 
+			var comps = Model.GetComponentsInChildren<Rigidbody>(); 
 			foreach(Rigidbody rg in comps)
 			{
 				rg.isKinematic = false;
@@ -484,7 +484,7 @@ public class AIMain : MonoBehaviour {
 	}
 	void AddHealth()
 	{
-		var comps = Model.GetComponentsInChildren<Collider>() as Collider[]; 
+		var comps = Model.GetComponentsInChildren<Collider>(); 
 		foreach(Collider col in comps)
 		{
 			DamageRegion dr = col.gameObject.AddComponent<DamageRegion>();

@@ -26,7 +26,7 @@ public class SaveTOPNG : MonoBehaviour
 			Texture2D texture2D = new Texture2D (Screen.width, Screen.height);
 			// ReadPixels reads from the active render target, and the copy has the full screen
 			// size.
-			texture2D.ReadPixels (new Rect (0f, 0f, (float)Screen.width, (float)Screen.height), 0, 0);
+			texture2D.ReadPixels (new Rect (0f, 0f, Screen.width, Screen.height), 0, 0);
 			texture2D.Apply ();
 			byte[] bytes = texture2D.EncodeToPNG ();
 			UnityEngine.Object.Destroy (texture2D);

@@ -44,7 +44,7 @@ public class SyncPosition : MonoBehaviour
 		} else if (this.startsync) {
 			// The lerp factor grows with the time since the last SyncTPos, so a late update closes
 			// the gap faster.
-			this.OldPos = Vector3.Lerp (this.OldPos, this.NewPos, (Time.time - this.SyncTime) / (float)this.Count);
+			this.OldPos = Vector3.Lerp (this.OldPos, this.NewPos, (Time.time - this.SyncTime) / this.Count);
 			this.SyncTime += Time.deltaTime;
 			this.myTransform.position = this.OldPos;
 		}

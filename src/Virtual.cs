@@ -45,7 +45,7 @@ public static class Virtual
 		object rt =null;
 		if(!Network.isClient && !Network.isServer || wh == Where.Local)
 		{
-			rt =  (GameObject)GameObject.Instantiate(go, pos, rot);
+			rt =  GameObject.Instantiate(go, pos, rot);
 		}
 		else if(wh == Where.OnServer)
 		{
@@ -77,7 +77,7 @@ public static class Virtual
 		object rt =null;
 		if(!Network.isClient && !Network.isServer || wh == Where.Local)
 		{
-			rt =  (GameObject)GameObject.Instantiate(go, pos, rot);
+			rt =  GameObject.Instantiate(go, pos, rot);
 		}
 		else if(wh == Where.OnServer)
 		{
