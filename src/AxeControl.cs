@@ -141,30 +141,30 @@ public class AxeControl : MonoBehaviour {
 			// separately from this chain.
 			if ( hit.transform.CompareTag( "Untagged" ) && !hit.collider.GetComponent<DamageRegion>() )
             {
-                GameObject blood = Virtual.Instantiate(HitGameObject.Default, contact, rotation, Where.OnServer, hit.transform) as GameObject;
+                Virtual.Instantiate(HitGameObject.Default, contact, rotation, Where.OnServer, hit.transform);
 
 			} else if( hit.transform.CompareTag( "MainTerrain" ) && CanWood)
             {
-                GameObject woodHole = Virtual.Instantiate(HitGameObject.Wood, contact, rotation, Where.OnServer, hit.transform) as GameObject;
+                Virtual.Instantiate(HitGameObject.Wood, contact, rotation, Where.OnServer, hit.transform);
                 harvest.CheckHit(hit);
 			}
 			else if (hit.transform.CompareTag ( "Concrete" )) {
-				GameObject bulletHole = Virtual.Instantiate(HitGameObject.Concrete, contact, rotation, Where.OnServer, hit.transform) as GameObject;
+				Virtual.Instantiate(HitGameObject.Concrete, contact, rotation, Where.OnServer, hit.transform);
 			}
 			else if (hit.transform.CompareTag ( "Wood" )) {
-				GameObject woodHole = Virtual.Instantiate(HitGameObject.Wood, contact, rotation, Where.OnServer, hit.transform) as GameObject;
+				Virtual.Instantiate(HitGameObject.Wood, contact, rotation, Where.OnServer, hit.transform);
 			}
 			else if (hit.transform.CompareTag ( "Tree" )) {
 				// Tree hits go through SendMessage to ToTree, which handles networking itself, so
 				// the effect here is only local.
 				hit.collider.SendMessage( "ApplyDamage", hit.point, SendMessageOptions.DontRequireReceiver );
-				GameObject woodHole = Instantiate(HitGameObject.Wood, contact, rotation) as GameObject;
+				Instantiate(HitGameObject.Wood, contact, rotation);
 			}
 			else if (hit.transform.CompareTag ( "Metal" )) {
-				GameObject metalHole = Virtual.Instantiate(HitGameObject.Concrete, contact, rotation, Where.OnServer, hit.transform) as GameObject;
+				Virtual.Instantiate(HitGameObject.Concrete, contact, rotation, Where.OnServer, hit.transform);
 			}
 			else if (hit.transform.CompareTag ( "Dirt" )) {
-				GameObject dirtHole = Virtual.Instantiate(HitGameObject.Dirt, contact, rotation, Where.OnServer, hit.transform) as GameObject;
+				Virtual.Instantiate(HitGameObject.Dirt, contact, rotation, Where.OnServer, hit.transform);
 			}
 
 			// Players take damage locally or through an unbuffered RPC, and each hit raises the
@@ -181,7 +181,7 @@ public class AxeControl : MonoBehaviour {
 
                 }
                 
-				GameObject blood = Virtual.Instantiate ( HitGameObject.Blood[Random.Range(0,HitGameObject.Blood.Length)], contact, rotation, Where.OnServer, hit.transform ) as GameObject;
+				Virtual.Instantiate ( HitGameObject.Blood[Random.Range(0,HitGameObject.Blood.Length)], contact, rotation, Where.OnServer, hit.transform );
 				curBlood++;
 			} 
 			else if( !hit.collider.GetComponent<DamageRegion>() && hit.collider.GetComponent<NetworkView>() )
@@ -207,7 +207,7 @@ public class AxeControl : MonoBehaviour {
 				}
                 
 				hit.collider.SendMessage( "ApplyDamage", dmg, SendMessageOptions.DontRequireReceiver );
-				GameObject blood = Virtual.Instantiate ( HitGameObject.Blood[Random.Range(0,HitGameObject.Blood.Length)], contact, rotation, Where.OnServer, hit.transform ) as GameObject;
+				Virtual.Instantiate ( HitGameObject.Blood[Random.Range(0,HitGameObject.Blood.Length)], contact, rotation, Where.OnServer, hit.transform );
 				curBlood++;
 			}
 

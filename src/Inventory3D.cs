@@ -266,14 +266,12 @@ public class Inventory3D : MonoBehaviour
 								}
 								else if (CurDo == InvEvent.Craft && !tag.InCraft)
 								{
-									bool remove = false;
 									foreach (Item citem in CraftItems)
 									{
 										if (citem.myTag == tag.myTag && citem.Have < citem.Objects.Length)
 										{
 											item.Have--;
 											citem.Have++;
-											remove = true;
 											break;
 										}
 									}
@@ -308,14 +306,12 @@ public class Inventory3D : MonoBehaviour
 								{
 									if (CurDo == InvEvent.Craft)
 									{
-										bool remove = false;
 										foreach (Item item in Items)
 										{
 											if (item.myTag == tag.myTag && item.Have < item.Objects.Length)
 											{
 												citem.Have--;
 												item.Have++;
-												remove = true;
 												break;
 											}
 										}
@@ -560,7 +556,6 @@ public class Inventory3D : MonoBehaviour
 			string name = names[i];
 			int hi = need[i];
 			int have = Haveit[i];
-			bool find = false;
 			if (name != string.Empty)
 			{
 				foreach (SpawnBase sp in SpawnObjects)

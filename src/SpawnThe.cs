@@ -117,7 +117,7 @@ public class SpawnThe : MonoBehaviour
         {
             return;
         }
-        GameObject RE = (GameObject)Instantiate(ObjectsBase[id], transform.position, transform.rotation);
+        Instantiate(ObjectsBase[id], transform.position, transform.rotation);
 
     }
     [RPC]
