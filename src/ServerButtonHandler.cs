@@ -49,30 +49,30 @@ public class ServerButtonHandler : MonoBehaviour
         }
     }
 
-    public void SetInfo(HostData hostList, int num)
+    public void SetInfo(HostData host, int num)
     {
         var text = string.Empty;
-        var theName = hostList.gameName;
+        var theName = host.gameName;
         theName = theName.Replace("[Password]", string.Empty);
         text += theName;
         text += " ";
-        text += hostList.connectedPlayers + "/" + hostList.playerLimit;
+        text += host.connectedPlayers + "/" + host.playerLimit;
         text = text + " " + PlayersOnServer.LastText;
-        if (hostList.passwordProtected)
+        if (host.passwordProtected)
         {
             text += " " + password.LastText;
         }
 
         // An empty comment is read as version 8. Any other comment must be integer text.
-        if (hostList.comment == string.Empty)
+        if (host.comment == string.Empty)
         {
             serverVersion = 8;
-            text += " " + NM.Version.LastText + 8;
+            text += " " + NM.Version.LastText + serverVersion;
         }
         else
         {
-            serverVersion = int.Parse(hostList.comment);
-            text += " " + NM.Version.LastText + int.Parse(hostList.comment);
+            serverVersion = int.Parse(host.comment);
+            text += " " + NM.Version.LastText + serverVersion;
         }
 
         Length = text.Length;
